@@ -1,5 +1,4 @@
 using UnityEngine;
-using Manager;
 
 public class EndingPanel : MonoBehaviour{
 
@@ -9,7 +8,7 @@ public class EndingPanel : MonoBehaviour{
     public void Start(){
         Localization localize = Localization.instance;
 
-        string current_hero = UserProfileManager.GetSelectedHero();
+        string current_hero = Manager.UserProfileManager.GetSelectedHero();
         Definition armyDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(current_hero);
         // The name attribute is a localization key, translated before it fills the message's
         // placeholder.

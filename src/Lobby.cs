@@ -436,7 +436,7 @@ public class Lobby : MonoBehaviour {
       }
 
       Manager.UserProfileManager.EnemyProfile = (PVPProfile) evData[3];
-      Manager.Audio.SoundControl.PlaySFX(SoundControl.SFX.Ready);
+      Manager.Audio.SoundControl.PlaySFX((int)SoundControl.LobbySFX.Ready);
       readyPage.EnemyInfo.RefreshInfo();
     }
   }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Manager;
 
 public class LobbyButton : MonoBehaviour
 {
@@ -18,13 +17,13 @@ public class LobbyButton : MonoBehaviour
 
     public void OnClick()
     {
-        bool isConnectedToInternet = NetworkEventManager.IsConnectedToInternet();
+        bool isConnectedToInternet = Manager.NetworkEventManager.IsConnectedToInternet();
         // Both checks run before branching so the warning can report which one failed.
-        bool passAcceptanceTest = NetworkEventManager.PassAcceptanceTest();
+        bool passAcceptanceTest = Manager.NetworkEventManager.PassAcceptanceTest();
 
         if (isConnectedToInternet && passAcceptanceTest)
         {
-            SceneManager.LoadSceneWithLoadingScreen(Scene.Lobby);
+            Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.Lobby);
         }
         else
         {
@@ -47,11 +46,11 @@ public class LobbyButton : MonoBehaviour
 
             attributes.Add("OKButtonLabel", localization.Get("txt_OK"));
 
-            string defKey = PopupManager.PopupType.Popup1Button.ToString();
+            string defKey = ((int)PopupType.MessageBox).ToString();
             Definition def = new Definition(defKey);
             def.AttributeMap = attributes;
 
-            PopupManager.ShowPopup(null, def);
+            Manager.PopupManager.ShowPopup(null, def);
         }
     }
 

@@ -126,7 +126,7 @@ public class ReadyPage : MonoBehaviour
             // do not restart it.
             if (this.visible != isVisible)
             {
-                Manager.Audio.SoundControl.PlaySFX(SoundControl.SoundFX.LobbyIntro);
+                Manager.Audio.SoundControl.PlaySFX((int)SoundControl.LobbySFX.LobbyIntro);
                 Debug.Log("start count Down");
                 countDownMessage.enabled = true;
                 countDownMessage.text = COUNT_DOWN_LIMIT.ToString("0.");

@@ -280,7 +280,7 @@ public class SceneManagerGD : MonoBehaviour {
 			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE  
 				|| 
 				(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP 
-				 && Manager.NetworkEventManager.StartGameState == EventType.NetworkGameStart)){
+				 && Manager.NetworkEventManager.StartGameState == StartGameState.NetworkGameStart)){
 				LoadSceneWithLoadingScreen(Scene.UpgradeMenu);
 			}else{
 				Manager.UserProfileManager.ReloadPVPProfile();

@@ -117,7 +117,8 @@ public class SoundControl : MonoBehaviour {
     }
 
     public enum LobbySFX {
-        Ready
+        Ready,
+        LobbyIntro
     }
 
     public enum UpgradeSFX {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Manager;
 
 namespace HutongGames.PlayMaker.Actions{
     /// <summary>
@@ -22,7 +21,7 @@ namespace HutongGames.PlayMaker.Actions{
 
 		public override void OnEnter(){
 
-            userProfile = UserProfileManager.GetSelectedProfile();
+            userProfile = Manager.UserProfileManager.GetSelectedProfile();
 
             setupItem();
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// Achievements.
+/// </summary>
+public class AchievementConfiguration : Configuration
+{
+}

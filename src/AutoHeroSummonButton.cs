@@ -1,0 +1,6 @@
+/// <summary>
+/// The hero's summon button under "AutoHeroControl".
+/// </summary>
+public class AutoHeroSummonButton : SummonButton
+{
+}

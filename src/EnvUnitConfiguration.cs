@@ -1,0 +1,6 @@
+/// <summary>
+/// Environment units of the stages.
+/// </summary>
+public class EnvUnitConfiguration : Configuration
+{
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Answer a popup gives its PopupController.PopupHandler.
+/// </summary>
+public enum PopupResponse
+{
+	Confirm,
+	Cancel,
+	Close,
+	Timesup
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Skills: name and icon.
+/// </summary>
+public class SpecialAttackConfiguration : Configuration
+{
+}

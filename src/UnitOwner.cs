@@ -1,0 +1,8 @@
+/// <summary>
+/// Side of a unit.
+/// </summary>
+public enum UnitOwner
+{
+	Player,
+	Enemy
+}

@@ -1,0 +1,51 @@
+// Stand-in for iTween (not the real library).
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class iTween : MonoBehaviour
+{
+	public enum EaseType { linear, easeInOutQuint }
+	public enum LoopType { none, loop, pingPong }
+
+	Hashtable args;
+	float from, to, time, elapsed;
+
+	public static Hashtable Hash(params object[] args)
+	{
+		Hashtable h = new Hashtable();
+		for (int i = 0; i + 1 < args.Length; i += 2) h[args[i]] = args[i + 1];
+		return h;
+	}
+
+	// Adds a tween to target that sends "onupdate" with the value going from "from" to "to" over
+	// "time" seconds, then "oncomplete"; a "looptype" other than none repeats it forever.
+	public static void ValueTo(GameObject target, Hashtable args)
+	{
+		iTween t = target.AddComponent<iTween>();
+		t.args = args;
+		t.from = Convert.ToSingle(args["from"]);
+		t.to = Convert.ToSingle(args["to"]);
+		t.time = Convert.ToSingle(args["time"]);
+	}
+
+	void Update()
+	{
+		elapsed += Time.deltaTime;
+		float p = time > 0f ? Mathf.Clamp01(elapsed / time) : 1f;
+		float e = !EaseType.easeInOutQuint.Equals(args["easetype"]) ? p : p < 0.5f ? 16f * p * p * p * p * p : 1f - Mathf.Pow(2f - 2f * p, 5f) / 2f;
+		string onUpdate = args["onupdate"] as string;
+		if (onUpdate != null) gameObject.SendMessage(onUpdate, from + (to - from) * e);
+		if (p < 1f) return;
+		object loop = args["looptype"];
+		if (loop == null || LoopType.none.Equals(loop))
+		{
+			string onComplete = args["oncomplete"] as string;
+			if (onComplete != null) gameObject.SendMessage(onComplete);
+			Destroy(this);
+			return;
+		}
+		if (LoopType.pingPong.Equals(loop)) { float f = from; from = to; to = f; }
+		elapsed = 0f;
+	}
+}
