@@ -1,10 +1,9 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Keeps the three hero profiles (Hero1 to Hero3), the selected hero, the game settings and the
-/// PVP points, loadouts and record, all saved in PlayerPrefs.
+/// PVP points and record (all saved in PlayerPrefs), and the two PVP loadouts.
 /// </summary>
 public class UserProfileManager : MonoBehaviour
 {
@@ -20,12 +19,25 @@ public class UserProfileManager : MonoBehaviour
 	/// </summary>
 	public bool PVPAutoLogin;
 
+	/// <summary>
+	/// Keys of rewards waiting to be shown (this session).
+	/// </summary>
+	public List<string> PendRewardList = new List<string>();
+
 	private float lastPvpPointTime;
 	private Dictionary<string, UserProfile> profiles = new Dictionary<string, UserProfile>();
 	private PVPProfile pvpProfile;
-	private List<string> pendRewardList;
 
-	public PVPProfile EnemyProfile { get; set; }
+	private PVPProfile enemyProfile;
+
+	/// <summary>
+	/// The opponent's loadout; until one is known, the player's own (PVPInfo fills its enemy panel on Awake).
+	/// </summary>
+	public PVPProfile EnemyProfile
+	{
+		get { return enemyProfile ?? PvpProfile; }
+		set { enemyProfile = value; }
+	}
 
 	public void Awake()
 	{
@@ -98,21 +110,6 @@ public class UserProfileManager : MonoBehaviour
 		{
 			PlayerPrefs.SetInt("CurrentLanguage", (int)value);
 			PlayerPrefs.Save();
-		}
-	}
-
-	/// <summary>
-	/// Keys of rewards waiting to be shown, read once from the comma list under "PendRewardList".
-	/// </summary>
-	public List<string> PendRewardList
-	{
-		get
-		{
-			if (pendRewardList == null)
-			{
-				pendRewardList = new List<string>(PlayerPrefs.GetString("PendRewardList", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-			}
-			return pendRewardList;
 		}
 	}
 
