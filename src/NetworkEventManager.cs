@@ -200,6 +200,13 @@ public class NetworkEventManager : MonoBehaviour
 	{
 		switch (e)
 		{
+		case PhotonNetworkEvent.Disconnected:
+			// The lobby goes back online at once, which brings a fresh room list.
+			if (InLobby())
+			{
+				Manager.PhotonNetworkManager.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", PlayerName);
+			}
+			break;
 		case PhotonNetworkEvent.JoinedRoom:
 			roomSerial = 0;
 			StartGameState = StartGameState.None;

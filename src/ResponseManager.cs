@@ -10,9 +10,9 @@ public enum CustomResponse
 }
 
 /// <summary>
-/// Sends responses to the other player of the room as Photon events. The response's kind
-/// replaces the request's under RequestManager.KEY_CODE, since a reply may reuse the request's
-/// table.
+/// Sends responses to the other player of the room as Photon events. A reply may reuse the
+/// request's table, so a copy carries the response's kind: the handlers after the replier still
+/// see the request.
 /// </summary>
 public class ResponseManager : MonoBehaviour
 {
@@ -45,7 +45,8 @@ public class ResponseManager : MonoBehaviour
 
 	private void Send(CustomResponse response, Hashtable data)
 	{
-		data[RequestManager.KEY_CODE] = response;
-		Manager.PhotonNetworkManager.OpRaiseEvent(EVENT_CODE, data);
+		Hashtable copy = (Hashtable)data.Clone();
+		copy[RequestManager.KEY_CODE] = response;
+		Manager.PhotonNetworkManager.OpRaiseEvent(EVENT_CODE, copy);
 	}
 }

@@ -24,6 +24,8 @@ public static class GameHost
 	{
 		EngineHost.Reset();
 		ExitGames.Client.Photon.LoadBalancing.GameServerStandIn.Reset();
+		// A fresh process would make a new client: the old one keeps the last world's handlers.
+		typeof(Manager).GetField("photonNetworkManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Muneris.MunerisSdk.Reset();
 		Prime31.FacebookSdk.Reset();
 		EngineHost.PlayerPrefsFolder = NewPrefsFolder();

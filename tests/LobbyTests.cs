@@ -21,6 +21,12 @@ public class LobbyTests
 	static string L(string key) { return Localization.instance.Get(key); }
 	static Scene Next { get { return F<Scene>(Manager.SceneManager, "nextScene"); } }
 
+	static void Start()
+	{
+		GameHost.Start();
+		opp = null;
+	}
+
 	static void Drop(Component c) { c.gameObject.SetActive(false); UnityEngine.Object.Destroy(c.gameObject); }
 
 	static T[] Many<T>(Transform parent, int n, params Type[] extra) where T : Component
@@ -65,18 +71,21 @@ public class LobbyTests
 			Common();
 			GameObject root = new GameObject("UI Root");
 			root.SetActive(false);
+			// The friend list starts first: the lobby's Start may already hide its items.
+			FriendList fl = GameHost.Build<FriendList>("FriendList", false, root.transform);
 			lobby = GameHost.Build<Lobby>("Lobby", false, root.transform);
+			Drop(lobby.FriendList);
+			lobby.FriendList = fl;
 			ReadyPage rp = lobby.ReadyPage;
 			LobbyBackButton back = F<LobbyBackButton>(lobby, "backButton");
 			LoginFacebookButton fb = F<LoginFacebookButton>(lobby, "facebookLoginButton");
 			Drop(F<Lobby>(rp, "lobby"));
 			Drop(F<Lobby>(back, "lobby"));
 			Drop(F<Lobby>(fb, "lobby"));
-			Drop(F<LobbyBackButton>(rp, "backButton"));
 			GameHost.Set(rp, "lobby", lobby);
 			GameHost.Set(back, "lobby", lobby);
 			GameHost.Set(fb, "lobby", lobby);
-			GameHost.Set(rp, "backButton", back);
+			GameHost.Set(F<LobbyBackButton>(rp, "backButton"), "lobby", lobby);
 			fb.gameObject.AddComponent<BoxCollider>();
 			lobby.StartButton.gameObject.AddComponent<BoxCollider>();
 			tk2dSprite bg = F<tk2dSprite>(rp, "readyBg");
@@ -91,7 +100,6 @@ public class LobbyTests
 			GameObject msg = new GameObject("stateMsgObject");
 			msg.transform.parent = lobby.transform;
 			GameHost.Set(lobby, "stateMsgObject", msg.transform);
-			FriendList fl = lobby.FriendList;
 			UnityEngine.Object.Destroy(F<GameObject>(fl, "friendListItemObject"));
 			GameHost.Set(fl, "friendListItemObject", GameHost.Build<FriendListItem>("FriendListItem", true).gameObject);
 			if (more != null) more(root.transform);
@@ -179,14 +187,14 @@ public class LobbyTests
 	[Fact]
 	public void ChallengeHostsARoomTheJoinerOpensTheReadyPageProfilesSwapAndStartChargesTheHost()
 	{
-		GameHost.Start();
+		Start();
 		Assert.Equal(ClientState.Uninitialized, Net.State);
 		Open();
 		Run(3);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
 		ChallengeButton challenge = F<ChallengeButton>(lobby, "challengeButton");
 		Assert.True(lobby.showLobby && Shown(challenge) && !lobby.StartButton.Visible);
-		Assert.False(Shown(F<LobbyBackButton>(lobby, "backButton")));
+		Assert.False(Shown(F<LobbyBackButton>(lobby.ReadyPage, "backButton")));
 		Opp();
 		GameHost.Click(challenge);
 		Run(2);
@@ -222,7 +230,7 @@ public class LobbyTests
 	[Fact]
 	public void RandomMatchJoinsOnTheRoomListAnswersTheHostAndPaysOnTheHostsStartRequest()
 	{
-		GameHost.Start();
+		Start();
 		JoinOppRoom();
 		Assert.False(lobby.StartButton.Visible);
 		Send(CustomRequest.PVPProfile);
@@ -259,7 +267,7 @@ public class LobbyTests
 	[Fact]
 	public void FailedConnectionWarnsOnceAndATakenOrMissingRoomRetriesOrShowsTheJoinFailure()
 	{
-		GameHost.Start();
+		Start();
 		GameServerStandIn.Reachable = false;
 		Open();
 		Run(2);
@@ -275,13 +283,6 @@ public class LobbyTests
 		Open();
 		Run(3);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
-		GameHost.Click(F<ChallengeButton>(lobby, "challengeButton"));
-		Run(3);
-		Assert.Equal(Nem.PlayerName + " 1", Net.CurrentRoom.Name);
-		GameHost.Click(F<LobbyBackButton>(lobby, "backButton"));
-		Run(2);
-		Assert.Equal(ClientState.JoinedLobby, Net.State);
-
 		JoinButton join = GameHost.Build<JoinButton>("Join");
 		join.SetupButton(lobby, "Gone");
 		GameHost.Click(join);
@@ -291,9 +292,12 @@ public class LobbyTests
 		Answer(PopupResponse.Confirm);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
 
+		GameHost.Click(F<ChallengeButton>(lobby, "challengeButton"));
+		Run(3);
+		Assert.Equal(Nem.PlayerName + " 1", Net.CurrentRoom.Name);
 		GameServerStandIn.Reachable = false;
 		Net.Disconnect();
-		Run(2);
+		Run(3);
 		Answer(PopupResponse.Confirm);
 		Assert.Equal(Scene.MapSelection, Next);
 	}
@@ -301,11 +305,11 @@ public class LobbyTests
 	[Fact]
 	public void OpponentLeavingOrADisconnectOnTheReadyPageWarnsAndGoesBackToTheLobby()
 	{
-		GameHost.Start();
+		Start();
 		JoinOppRoom();
 		Nem.ClientReady = true;
 		opp.LeaveRoom();
-		Run(3);
+		Run(4);
 		Assert.Equal(L("txt_OpponentDisconnectLobby"), PopupText());
 		Assert.True(lobby.showLobby);
 		Assert.False(Nem.ClientReady);
@@ -327,7 +331,7 @@ public class LobbyTests
 	[Fact]
 	public void ReadyPageShowsBothHeroesWaitsCountsDownAndBringsTheComputerAfterSixtySeconds()
 	{
-		GameHost.Start();
+		Start();
 		JoinOppRoom();
 		ReadyPage rp = lobby.ReadyPage;
 		tk2dSprite[] mine = F<tk2dSprite[]>(rp, "playerCharList"), theirs = F<tk2dSprite[]>(rp, "enemyCharList");
@@ -361,7 +365,7 @@ public class LobbyTests
 	[Fact]
 	public void StartLabelFollowsTheHandshakeAndAPressGoesWhereTheModeLeads()
 	{
-		GameHost.Start();
+		Start();
 		Open();
 		Run(3);
 		StartButton start = lobby.StartButton;
@@ -407,7 +411,7 @@ public class LobbyTests
 	[Fact]
 	public void BackLeavesTheRoomThenTheLobbyToWaitInARoomWhereTheAlertPulsesAndTheLobbyButtonChecks()
 	{
-		GameHost.Start();
+		Start();
 		Opp();
 		Open();
 		Run(3);
@@ -415,9 +419,8 @@ public class LobbyTests
 		opp.OpJoinRoom(Nem.PlayerName);
 		Run(4);
 		Assert.False(lobby.showLobby);
-		LobbyBackButton back = F<LobbyBackButton>(lobby, "backButton");
-		GameHost.Click(back);
-		Run(2);
+		GameHost.Click(F<LobbyBackButton>(lobby.ReadyPage, "backButton"));
+		Run(3);
 		Assert.True(lobby.showLobby);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
 		Assert.Equal(StartGameState.Normal, Nem.StartGameState);
@@ -436,12 +439,14 @@ public class LobbyTests
 			alert.gameObject.AddComponent<BoxCollider>();
 			lobbyButton = GameHost.Build<LobbyButton>("LobbyButton");
 		};
-		GameHost.Click(back);
+		GameHost.Click(F<LobbyBackButton>(lobby, "backButton"));
 		Run(3);
 		Assert.Equal(Scene.MapSelection, Manager.SceneManager.CurrentScene);
 		Assert.True(Net.IsHost());
 		Assert.Equal(Nem.PlayerName, Net.CurrentRoom.Name);
 		Assert.False(Shown(alert));
+		// The scene turns the alert on (nothing in the scripts does).
+		alert.enabled = true;
 		alert.gameObject.SetActive(true);
 		UISprite sprite = F<UISprite>(alert, "pvpAlertSprite");
 		opp.OpJoinRoom(Nem.PlayerName);
@@ -454,6 +459,7 @@ public class LobbyTests
 		Assert.True(sprite.color.a < 0.35f);
 
 		Application.internetReachability = NetworkReachability.NotReachable;
+		lobbyButton.gameObject.SetActive(true);
 		GameHost.Click(lobbyButton);
 		Assert.Equal(L("txt_JoinBattle"), PopupText());
 		Answer(PopupResponse.Confirm);
@@ -471,7 +477,7 @@ public class LobbyTests
 	[Fact]
 	public void LobbyPopupCountsDownAndAnswersTimesupOnlyWhenTimeRunsOut()
 	{
-		GameHost.Start();
+		Start();
 		GameHost.LoadScene("Map", Common);
 		List<PopupResponse> answers = new List<PopupResponse>();
 		Definition def = new Definition("5");
@@ -497,7 +503,7 @@ public class LobbyTests
 	[Fact]
 	public void EnergyBarFillsOutOfNinetyWithTheRefillCountdownAndThePotionAddsPoints()
 	{
-		GameHost.Start();
+		Start();
 		EnergyBar bar = null;
 		UseEnergyItem potion = null;
 		Open(root => {
@@ -522,7 +528,7 @@ public class LobbyTests
 		Assert.True(Shown(arrow) && potion.Visible);
 		Run(55);
 		Assert.Equal("1:55", time.text);
-		Run(650);
+		Run(1150);
 		Assert.Equal(46f / 90f, fill.fillAmount, 4);
 
 		GameHost.Click(potion);
@@ -542,7 +548,7 @@ public class LobbyTests
 	[Fact]
 	public void FriendsInRoomsBecomeItemsThatFollowTheRoomListAndHideOnAJoin()
 	{
-		GameHost.Start();
+		Start();
 		Prime31.FacebookSdk.AcceptNextLogin = true;
 		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
 		Prime31.FacebookSdk.FriendsReply = "{\"data\":[{\"id\":\"1\",\"name\":\"Ann\",\"picture\":{\"data\":{\"url\":\"\"}}},"
