@@ -57,6 +57,7 @@ public class ShopPopup : PopupController {
         responseHandler = pHandler;
         // The special package slot starts hidden; only SetupSpecialPackage shows it again.
         spPackageSlot.gameObject.SetActive(false);
+        SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
 
         if(!MunerisController.Instance.HasRewardVideo()) {
             freeCoinsPrefab.SetActive(false);
@@ -115,6 +116,7 @@ public class ShopPopup : PopupController {
                 // The first definition in list order that is still inside its period wins. Later
                 // ones are never shown.
                 if(retentionPeriod > installedTimeTotalHours) {
+                    spPackageSlot.gameObject.SetActive(true);
                     spPackageSlot.SetupSpecialPackage(Instantiate(shopPackage) as ShopPackage, def);
                     return;
                 }

@@ -172,30 +172,34 @@ public class MenuTests2
 		PlayerPrefs.SetString("InstallTime", DateTime.UtcNow.AddHours(-hoursAgo).Ticks.ToString());
 	}
 
+	static SpecialPackageSlot OpenShopSlot(double installedHoursAgo)
+	{
+		Installed(installedHoursAgo);
+		EngineHost.RunSeconds(1f);
+		ShopPopup shop = (ShopPopup)Pm.ShowPopup(PopupType.Shop, null, null, null);
+		EngineHost.RunFrame();
+		return F<SpecialPackageSlot>(shop, "spPackageSlot");
+	}
+
 	[Fact]
 	public void LimitedTimeSlotTakesThePackageStillInItsPeriodCountsDownAndDropsItWhenTimeRunsOut()
 	{
 		GameHost.Start();
-		Scene("Map", null, Pop<ShopPopup>());
-		ShopPopup shop = (ShopPopup)Pm.ShowPopup(PopupType.Shop, null, null, null);
-		SpecialPackageSlot slot = F<SpecialPackageSlot>(shop, "spPackageSlot");
+		ShopPopup prefab = Pop<ShopPopup>();
+		F<ShopPackage>(prefab, "shopPackage").gameObject.AddComponent<TweenScaleWithBounce>();
+		Scene("Map", null, prefab);
+		SpecialPackageSlot slot = OpenShopSlot(1);
 		Assert.False(slot.gameObject.activeSelf);
-		Installed(1);
-		shop.SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
-		Assert.Null(slot.GetComponentInChildren<ShopPackage>(true));
 
 		MunerisSdk.SpecialSale = true;
-		shop.SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
-		EngineHost.RunFrame();
+		slot = OpenShopSlot(1);
 		ShopPackage pkg = slot.GetComponentInChildren<ShopPackage>(true);
 		Assert.Equal("50", Text(pkg, "qtyLabel"));
 		Assert.Equal("$1.99", Text(pkg, "priceLabel"));
 		Assert.Equal("1 Days", slot.timeLeft.text);
+		Assert.True(pkg.gameObject.activeInHierarchy);
 
-		shop = (ShopPopup)Pm.ShowPopup(PopupType.Shop, null, null, null);
-		slot = F<SpecialPackageSlot>(shop, "spPackageSlot");
-		Installed(100);
-		shop.SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
+		slot = OpenShopSlot(100);
 		pkg = slot.GetComponentInChildren<ShopPackage>(true);
 		Assert.Equal("100", Text(pkg, "qtyLabel"));
 		Assert.Equal("2 Days", slot.timeLeft.text);
@@ -205,19 +209,15 @@ public class MenuTests2
 		Assert.Equal(gems + 100, Me.Gems);
 		Assert.Equal(coins + 10000, Me.Coins);
 
-		shop = (ShopPopup)Pm.ShowPopup(PopupType.Shop, null, null, null);
-		slot = F<SpecialPackageSlot>(shop, "spPackageSlot");
-		PlayerPrefs.SetString("InstallTime", DateTime.UtcNow.AddHours(-48).AddSeconds(1).Ticks.ToString());
-		shop.SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
+		slot = OpenShopSlot(48 - 1 / 3600.0);
 		pkg = slot.GetComponentInChildren<ShopPackage>(true);
 		Assert.Equal("0:0:0", slot.timeLeft.text);
 		System.Threading.Thread.Sleep(1100);
 		EngineHost.RunSeconds(1.5f);
 		Assert.False(pkg);
 		Assert.False(slot.timeLeft.gameObject.activeSelf);
-		Installed(200);
-		shop.SetupSpecialPackage(PackageConfiguration.PackageType.LimitedTime);
-		Assert.Null(slot.GetComponentInChildren<ShopPackage>(true));
+		slot = OpenShopSlot(200);
+		Assert.False(slot.gameObject.activeSelf);
 		GameHost.ThrowCaught();
 	}
 
@@ -246,7 +246,14 @@ public class MenuTests2
 		Assert.False(Pm.IsShowing);
 		Assert.True(gems.transform.Find("Add").gameObject.activeSelf);
 		GameHost.Click(gems);
-		Assert.NotNull(Pm.GetPopupByType(PopupType.Shop));
+		ShopPopup shop = (ShopPopup)Pm.GetPopupByType(PopupType.Shop);
+		Assert.True(F<GameObject>(shop, "freeCoinsPrefab").activeSelf);
+		Assert.False(F<GameObject>(shop, "otherOfferPrefab").activeSelf);
+		EngineHost.RunSeconds(1f);
+		shop.FreeGemPressed();
+		Assert.Equal("LoadRewardVideo", MunerisSdk.Requests.Last());
+		Assert.False(Pm.IsShowing);
+		GameHost.ThrowCaught();
 	}
 
 	static TransferPopup TransferPrefab()
