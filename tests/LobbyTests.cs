@@ -342,7 +342,7 @@ public class LobbyTests
 		Assert.False(Shown(rp.EnemyInfo));
 		PVPInfo me = rp.PlayerInfo;
 		Assert.Equal(Upm.PvpProfile.PlayerName, F<UILabel>(me, "playerName").text);
-		Assert.Equal("icon_garfield", F<UISprite>(me, "heroIcon").spriteName);
+		Assert.Equal(F<string[]>(me, "KEY_IMAGE_HERO")[0], F<UISprite>(me, "heroIcon").spriteName);
 		UISprite[] army = F<UISprite[]>(me, "armyList");
 		Assert.Equal(Manager.ArmyUnitConfig.GetDefinitionByInternalKey("G02").AttributeMap["icon"], army[0].spriteName);
 		Assert.False(army[2].enabled);

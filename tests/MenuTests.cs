@@ -248,7 +248,7 @@ public class MenuTests
 	{
 		GameHost.Start();
 		TutorialManager tm = null;
-		OpeningEventListener o = Open<OpeningEventListener>("OP_garfield", q => {
+		OpeningEventListener o = Open<OpeningEventListener>(GameHost.Get<System.Collections.Generic.Dictionary<Scene, string>>(Manager.SceneManager, "sceneName")[Scene.OP_Hero1], q => {
 			q.gameObject.AddComponent<Animation>();
 			tm = Tutorial(q);
 		});
