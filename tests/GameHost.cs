@@ -108,6 +108,15 @@ public static class GameHost
 		throw new MissingFieldException(name);
 	}
 
+	/// <summary>The opponent's client sends a request or response of that code, with key-value pairs.</summary>
+	public static void Raise(PhotonNetworkManager opponent, object code, params object[] keysAndValues)
+	{
+		System.Collections.Hashtable table = new System.Collections.Hashtable();
+		table[RequestManager.KEY_CODE] = code;
+		for (int i = 0; i < keysAndValues.Length; i += 2) table[keysAndValues[i]] = keysAndValues[i + 1];
+		opponent.OpRaiseEvent(code is CustomRequest ? RequestManager.EVENT_CODE : ResponseManager.EVENT_CODE, table);
+	}
+
 	/// <summary>Clicks an NGUI button as a touch does, and fails on what the click threw.</summary>
 	public static void Click(Component button)
 	{

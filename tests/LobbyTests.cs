@@ -145,10 +145,7 @@ public class LobbyTests
 
 	static void Send(object code, params object[] kv)
 	{
-		Hashtable t = new Hashtable();
-		t[RequestManager.KEY_CODE] = code;
-		for (int i = 0; i < kv.Length; i += 2) t[kv[i]] = kv[i + 1];
-		opp.OpRaiseEvent(code is CustomRequest ? RequestManager.EVENT_CODE : ResponseManager.EVENT_CODE, t);
+		GameHost.Raise(opp, code, kv);
 		Run(1);
 	}
 
