@@ -59,6 +59,19 @@ public class Item : MonoBehaviour
 		StartCoroutine(Wait(AffectedDuration, undo));
 	}
 
+	/// <summary>
+	/// The cool-downs of every button of that kind take affectedValue times as long until the item
+	/// expires; false when there is no such button.
+	/// </summary>
+	protected bool ScaleCoolDowns(System.Type buttonType)
+	{
+		UIFilledButton[] buttons = System.Array.ConvertAll(FindObjectsOfType(buttonType), b => ((Component)b).GetComponent<UIFilledButton>());
+		foreach (UIFilledButton button in buttons)
+			button.FillDuration *= affectedValue;
+		Expire(delegate { foreach (UIFilledButton button in buttons) button.FillDuration /= affectedValue; });
+		return buttons.Length > 0;
+	}
+
 	private IEnumerator Wait(float seconds, System.Action done)
 	{
 		yield return new WaitForSeconds(seconds);

@@ -1,5 +1,4 @@
 using System.Collections;
-using UnityEngine;
 
 /// <summary>
 /// The summon buttons' cool-downs take affectedValue times as long for affectedDuration.
@@ -8,10 +7,6 @@ public class SummonCoolDown : Item
 {
 	public override bool TriggerEffect(GameEventType eventType, Hashtable args)
 	{
-		UIFilledButton[] buttons = System.Array.ConvertAll(FindObjectsOfType(typeof(SummonButton)), b => ((Component)b).GetComponent<UIFilledButton>());
-		foreach (UIFilledButton button in buttons)
-			button.FillDuration *= affectedValue;
-		Expire(delegate { foreach (UIFilledButton button in buttons) button.FillDuration /= affectedValue; });
-		return buttons.Length > 0;
+		return ScaleCoolDowns(typeof(SummonButton));
 	}
 }
