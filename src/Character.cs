@@ -19,7 +19,7 @@ public class Character : MonoBehaviour
 
 	public string unitKey;
 	public UnitOwner unitOwner;
-	public float maxHp = 100f;
+	private float maxHp = 100f;
 	public float moveSpeed = 2f;
 	public Direction moveDirection;
 	public PlayerWinLose winLose;

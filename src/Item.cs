@@ -88,8 +88,7 @@ public class Item : MonoBehaviour
 
 	public void SentAutoCollect(Hero hero, bool autoCollect)
 	{
-		if (autoCollect)
-			StartCoroutine(Wait(0.5f, OnClick));
+		StartCoroutine(Wait(0.5f, OnClick));
 	}
 
 	/// <summary>

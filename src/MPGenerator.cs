@@ -7,7 +7,7 @@ using UnityEngine;
 public class MPGenerator : MonoBehaviour
 {
 	public float mpPerSecond = 10f;
-	public float maxMP = 100f;
+	private float maxMP = 100f;
 	private float mp;
 
 	public bool TriggerTimer { get; set; } = true;

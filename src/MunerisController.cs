@@ -22,12 +22,7 @@ public class MunerisController : MonoBehaviour
 			if (instance == null)
 			{
 				Manager.LoadManager();
-				GameObject manager = FindObjectOfType<Manager>().gameObject;
-				instance = manager.GetComponent<MunerisController>();
-				if (instance == null)
-				{
-					instance = manager.AddComponent<MunerisController>();
-				}
+				instance = FindObjectOfType<Manager>().GetComponent<MunerisController>();
 			}
 			return instance;
 		}
@@ -117,10 +112,6 @@ public class MunerisController : MonoBehaviour
 			if (paid)
 			{
 				GrantPackage(packageKey);
-			}
-			else
-			{
-				Debug.Log("Purchase of " + packageKey + " not paid");
 			}
 		});
 	}

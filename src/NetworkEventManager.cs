@@ -108,16 +108,11 @@ public class NetworkEventManager : MonoBehaviour
 		return GameServerStandIn.AcceptanceTest(MAX_ROUND_TRIP_TIME);
 	}
 
-	public void CreateRoom()
-	{
-		CreateRoom(0);
-	}
-
 	/// <summary>
 	/// Makes a two-player room named for this player that friends may join; retry is how many
 	/// more names to try when the name is taken.
 	/// </summary>
-	public void CreateRoom(int retry)
+	public void CreateRoom(int retry = 0)
 	{
 		createRetry = retry;
 		ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();

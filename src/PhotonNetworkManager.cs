@@ -26,10 +26,6 @@ public delegate void PhotonCustomEventHandler(byte eventCode, Hashtable evData);
 
 public enum ServerRegion
 {
-	EU,
-	US,
-	Asia,
-	Japan
 }
 
 /// <summary>

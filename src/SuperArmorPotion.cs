@@ -12,8 +12,6 @@ public class SuperArmorPotion : Item
 		if (!hero || hero.GetComponent<InvincibleBuff>())
 			return false;
 		BuffData buff = new BuffData();
-		buff.id = "Armor";
-		buff.value = affectedValue;
 		buff.length = AffectedDuration;
 		hero.gameObject.AddComponent<InvincibleBuff>().AddBuff(buff);
 		return true;

@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class TutorialManager : MonoBehaviour
 {
-	public const string TUTORIAL_SECTION = "1";
+	private const string TUTORIAL_SECTION = "1";
 
 	private void OnEnable()
 	{

@@ -41,21 +41,13 @@ public class UpgradeManager : MonoBehaviour
 			return false;
 		}
 
-		bool beforeGame = itemDef.GetAttributeValue("itemType") == "BeforeGame";
-		Dictionary<string, int> stock = beforeGame ? profile.BeforeGameItemQty : profile.InGameItemQty;
+		Dictionary<string, int> stock = itemDef.GetAttributeValue("itemType") == "BeforeGame" ? profile.BeforeGameItemQty : profile.InGameItemQty;
 		int qty;
 		stock.TryGetValue(itemKey, out qty);
 		stock[itemKey] = qty + 1;
 
+		// Purchase saves the whole profile, stocks included.
 		Purchase(BuyUnit.Gems, price);
-		if (beforeGame)
-		{
-			profile.SaveBeforeGameItemQty();
-		}
-		else
-		{
-			profile.SaveInGameQty();
-		}
 		return true;
 	}
 }

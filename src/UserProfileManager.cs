@@ -12,7 +12,7 @@ public class UserProfileManager : MonoBehaviour
 	/// PVP_POINT_MAX; a match costs 30.
 	/// </summary>
 	public const float PVP_POINT_INTERVAL = 120f;
-	public const float PVP_POINT_MAX = 90f;
+	private const float PVP_POINT_MAX = 90f;
 
 	/// <summary>
 	/// Set on the Manager object: leaving the lobby then disconnects instead of opening a room.

@@ -8,7 +8,6 @@ namespace Prime31
 	public static class FacebookSdk
 	{
 		public const string EmptyFriends = "{\"data\":[]}";
-		public static string AppId;
 		public static bool SessionValid;
 		// Consumed by the next login; without it the login fails.
 		public static bool AcceptNextLogin;
@@ -18,7 +17,6 @@ namespace Prime31
 
 		public static void Reset()
 		{
-			AppId = null;
 			SessionValid = AcceptNextLogin = false;
 			FriendsReply = EmptyFriends;
 			Posts.Clear();
@@ -26,15 +24,11 @@ namespace Prime31
 
 		public static void Init(string appId)
 		{
-			AppId = appId;
 		}
 
 		public static void Login(string[] permissions, Action<P31Error> done)
 		{
-			if (AcceptNextLogin)
-			{
-				SessionValid = true;
-			}
+			SessionValid |= AcceptNextLogin;
 			AcceptNextLogin = false;
 			done(SessionValid ? null : new P31Error("login cancelled"));
 		}

@@ -2,10 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class BetterList<T> : List<T>
-{
-	public int size { get { return Count; } }
-}
+public class BetterList<T> : List<T> { }
 
 public class UIWidget : MonoBehaviour
 {
@@ -24,7 +21,6 @@ public class UIWidget : MonoBehaviour
 			if (mPanel == null) mPanel = transform.root.gameObject.AddComponent<UIPanel>();
 			return mPanel;
 		}
-		set { mPanel = value; }
 	}
 
 	public Transform cachedTransform { get { return transform; } }

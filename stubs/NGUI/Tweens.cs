@@ -45,7 +45,7 @@ public class TweenAlpha : UITweener
 		UIWidget w = GetComponent<UIWidget>();
 		if (w == null) return;
 		Color c = w.color;
-		c.a = Mathf.Lerp(from, to, factor);
+		c.a = from + (to - from) * factor;
 		w.color = c;
 	}
 }

@@ -24,12 +24,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		private static readonly List<LoadBalancingClient> lobby = new List<LoadBalancingClient>();
 		private static readonly Dictionary<string, Game> games = new Dictionary<string, Game>();
 
-		/// <summary>Rooms on the server now, by name (copies).</summary>
-		public static Dictionary<string, Room> Rooms
-		{
-			get { return games.ToDictionary(pair => pair.Key, pair => pair.Value.Room.Copy()); }
-		}
-
 		/// <summary>Forgets every room and player; every client seen is back to Uninitialized with nothing pending.</summary>
 		public static void Reset()
 		{
@@ -116,12 +110,10 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		{
 			OperationCode operation = name == null ? OperationCode.JoinRandomGame : OperationCode.JoinGame;
 			Game game = name == null
-				? games.Values.FirstOrDefault(g => g.Room.IsOpen && g.Clients.Count < g.Room.MaxPlayers)
+				? games.Values.FirstOrDefault(g => g.Clients.Count < g.Room.MaxPlayers)
 				: games.ContainsKey(name) ? games[name] : null;
 			if (game == null)
 				Fail(client, operation, name == null ? ErrorCode.NoRandomMatchFound : ErrorCode.GameDoesNotExist);
-			else if (!game.Room.IsOpen)
-				Fail(client, operation, ErrorCode.GameClosed);
 			else if (game.Clients.Count >= game.Room.MaxPlayers)
 				Fail(client, operation, ErrorCode.GameFull);
 			else
@@ -156,7 +148,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			if (!online.Contains(client)) return;
 			lobby.Remove(client);
 			int id = ++game.LastId;
-			game.Room.Players[id] = new Player { ID = id, Name = client.LocalPlayer.Name, IsMasterClient = game.Clients.Count == 0, CustomProperties = client.LocalPlayer.CustomProperties };
+			game.Room.Players[id] = new Player { ID = id, IsMasterClient = game.Clients.Count == 0, CustomProperties = client.LocalPlayer.CustomProperties };
 			game.Clients[id] = client;
 			client.CurrentRoom = game.Room.Copy();
 			client.LocalPlayer = client.CurrentRoom.Players[id];
@@ -201,8 +193,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				LoadBalancingClient client = pair.Value;
 				int id = pair.Key;
 				Room room = game.Room.Copy();
-				object copy = data is System.Collections.Hashtable ? ((System.Collections.Hashtable)data).Clone()
-					: data is Hashtable ? new Hashtable((Hashtable)data) : data;
+				object copy = data is System.Collections.Hashtable h ? h.Clone() : data;
 				client.Inbox.Enqueue(() => {
 					if (!game.Clients.ContainsValue(client)) return;
 					client.CurrentRoom = room;
@@ -219,7 +210,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		private static void SendRoomList(LoadBalancingClient client)
 		{
-			Dictionary<string, Room> rooms = Rooms;
+			Dictionary<string, Room> rooms = games.ToDictionary(pair => pair.Key, pair => pair.Value.Room.Copy());
 			client.Inbox.Enqueue(() => {
 				if (!lobby.Contains(client)) return;
 				client.RoomInfoList = rooms;

@@ -12,7 +12,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 	public static class ErrorCode
 	{
-		public const short Ok = 0, GameIdAlreadyExists = 1, GameDoesNotExist = 2, GameFull = 3, GameClosed = 4, NoRandomMatchFound = 5;
+		public const short Ok = 0, GameIdAlreadyExists = 1, GameDoesNotExist = 2, GameFull = 3, NoRandomMatchFound = 5;
 	}
 
 	/// <summary>Codes of the server's own events; custom events use codes below 200.</summary>
@@ -24,7 +24,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 	public class Player
 	{
 		public int ID { get; internal set; }
-		public string Name { get; set; }
 		public bool IsMasterClient { get; internal set; }
 		public Hashtable CustomProperties { get; internal set; } = new Hashtable();
 
@@ -36,7 +35,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		public string Name { get; internal set; }
 		public int PlayerCount { get; internal set; }
 		public byte MaxPlayers { get; internal set; }
-		public bool IsOpen { get; set; } = true;
 		public Hashtable CustomProperties { get; internal set; } = new Hashtable();
 	}
 
@@ -46,7 +44,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		internal Room Copy()
 		{
-			Room room = new Room { Name = Name, PlayerCount = Players.Count, MaxPlayers = MaxPlayers, IsOpen = IsOpen, CustomProperties = new Hashtable(CustomProperties) };
+			Room room = new Room { Name = Name, PlayerCount = Players.Count, MaxPlayers = MaxPlayers, CustomProperties = new Hashtable(CustomProperties) };
 			foreach (KeyValuePair<int, Player> pair in Players) room.Players[pair.Key] = pair.Value.Copy();
 			return room;
 		}
@@ -65,45 +63,44 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		private bool OnMaster { get { return State == ClientState.ConnectedToMaster || State == ClientState.JoinedLobby; } }
 
-		public virtual bool ConnectToMaster(string appId, string appVersion, string playerName)
+		public bool ConnectToMaster(string appId, string appVersion, string playerName)
 		{
-			LocalPlayer.Name = playerName;
 			GameServerStandIn.Register(this);
 			return Send(ClientState.ConnectingToMasterserver, () => GameServerStandIn.Connect(this));
 		}
 
-		public virtual bool OpJoinLobby()
+		public bool OpJoinLobby()
 		{
 			return State == ClientState.ConnectedToMaster && Send(State, () => GameServerStandIn.JoinLobby(this));
 		}
 
-		public virtual bool OpCreateRoom(string roomName, byte maxPlayers, Hashtable customRoomProperties)
+		public bool OpCreateRoom(string roomName, byte maxPlayers, Hashtable customRoomProperties)
 		{
 			return OnMaster && Send(ClientState.ConnectingToGameserver, () => GameServerStandIn.CreateRoom(this, roomName, maxPlayers, customRoomProperties));
 		}
 
-		public virtual bool OpJoinRoom(string roomName)
+		public bool OpJoinRoom(string roomName)
 		{
 			return OnMaster && Send(ClientState.ConnectingToGameserver, () => GameServerStandIn.JoinRoom(this, roomName));
 		}
 
-		public virtual bool OpJoinRandomRoom()
+		public bool OpJoinRandomRoom()
 		{
 			return OnMaster && Send(ClientState.ConnectingToGameserver, () => GameServerStandIn.JoinRoom(this, null));
 		}
 
-		public virtual bool OpLeaveRoom()
+		public bool OpLeaveRoom()
 		{
 			return State == ClientState.Joined && Send(ClientState.DisconnectingFromGameserver, () => GameServerStandIn.LeaveRoom(this));
 		}
 
 		/// <summary>The other players of the room receive a copy of the data on their next Service().</summary>
-		public virtual bool OpRaiseEvent(byte eventCode, object customEventContent)
+		public bool OpRaiseEvent(byte eventCode, object customEventContent)
 		{
 			return State == ClientState.Joined && GameServerStandIn.RaiseEvent(this, eventCode, customEventContent);
 		}
 
-		public virtual void Disconnect()
+		public void Disconnect()
 		{
 			if (State != ClientState.Uninitialized && State != ClientState.Disconnected)
 				Send(ClientState.Disconnecting, () => GameServerStandIn.Disconnect(this));

@@ -21,9 +21,7 @@ namespace HutongGames.PlayMaker
 	{
 		public Fsm Fsm { get; set; }
 		public GameObject Owner { get { return Fsm.Owner; } }
-		public bool Finished { get; private set; }
 		public virtual void OnEnter() { }
-		public void Finish() { Finished = true; }
 	}
 
 	public class FsmBool { public bool Value { get; set; } }

@@ -33,7 +33,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in all) { g.dead = true; foreach (Component c in g.comps) c.dead = true; }
 			all.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear(); loads.Clear(); resources.Clear(); Exceptions.Clear();
-			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f; Time.timeScale = 1f;
+			Time.time = Time.deltaTime = 0f; Time.timeScale = 1f;
 			Input.down.Clear(); Input.next.Clear();
 			SceneManager.active = ""; SceneLoaded = null;
 			Application.Reset(); AudioSource.Played.Clear(); Random.InitState(0);
@@ -43,7 +43,7 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			pass++;
-			Time.deltaTime = FrameTime * Time.timeScale; Time.time += Time.deltaTime; Time.realtimeSinceStartup += FrameTime;
+			Time.deltaTime = FrameTime * Time.timeScale; Time.time += Time.deltaTime;
 			Input.down = Input.next; Input.next = new HashSet<KeyCode>();
 			MonoBehaviour[] live = all.Where(g => !g.IsAsset).SelectMany(g => g.comps).OfType<MonoBehaviour>().ToArray();
 			foreach (MonoBehaviour m in live)
@@ -56,7 +56,6 @@ namespace UnityEngine
 				}
 			invokes.RemoveAll(i => !i.owner);
 			Routines(false);
-			foreach (MonoBehaviour m in live) if (m.On && m.started) Msg(m, "LateUpdate");
 			pass++;
 			Routines(true);
 			Flush();
@@ -73,12 +72,6 @@ namespace UnityEngine
 		public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
 		public static void ReloadPlayerPrefs() { PlayerPrefs.Load(); }
 		public static void PressKey(KeyCode key) { Input.next.Add(key); }
-		// Sends OnApplicationPause(pause) to every behaviour, as Unity does when the app goes to or comes from the background.
-		public static void SendApplicationPause(bool pause)
-		{
-			foreach (MonoBehaviour m in all.Where(g => !g.IsAsset && g.activeInHierarchy).SelectMany(g => g.comps).OfType<MonoBehaviour>().ToArray())
-				if (m.awoken) Msg(m, "OnApplicationPause", pause);
-		}
 
 		static void Routines(bool endOfFrame)
 		{
@@ -157,7 +150,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 	}
 
@@ -168,7 +160,6 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>(), next = new HashSet<KeyCode>();
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 	}
 
 	public static class Debug

@@ -55,11 +55,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return comps.OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
-		public Component GetComponent(string type)
-		{
-			return comps.FirstOrDefault(c => { for (Type t = c.GetType(); t != null; t = t.BaseType) if (t.Name == type) return true; return false; });
-		}
 		public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		// Depth first from this object; inactive objects are skipped unless includeInactive.
@@ -76,11 +71,8 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.children) Collect(t.gameObject, inactive, found);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		// Calls the method (private ones too) on every behaviour of an active object; with one parameter it gets value.
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool got = false;
 			if (activeInHierarchy)
@@ -92,11 +84,6 @@ namespace UnityEngine
 					got |= f != null;
 				}
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform t in transform.children.ToArray()) t.gameObject.BroadcastMessage(methodName, value);
 		}
 	}
 

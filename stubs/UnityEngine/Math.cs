@@ -12,8 +12,6 @@ namespace UnityEngine
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float InverseLerp(float a, float b, float value) { return a == b ? 0f : Clamp01((value - a) / (b - a)); }
 	}
 
@@ -22,8 +20,7 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random(0);
 		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static float value { get { return (float)rng.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (max - min) * value; }
+		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 	}
 

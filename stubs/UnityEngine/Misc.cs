@@ -5,12 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	public sealed class SerializeField : Attribute { }
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
-	public enum RuntimePlatform { WindowsPlayer, IPhonePlayer, Android }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { WindowsPlayer, Android }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -31,8 +31,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	// Nothing is drawn and no button is ever pressed.
@@ -88,32 +88,28 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { }
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 	}
-	public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+	public class Shader : Object { public static Shader Find(string name) { return new Shader(); } }
 	public class Material : Object
 	{
-		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; }
+		public Material(Shader shader) { }
+		public Material(Material source) { mainTexture = source.mainTexture; }
 	}
 
-	// No network here: every request is done at once with an error.
+	// No network here: every request fails at once, with no texture.
 	public sealed class WWW : IDisposable
 	{
 		public WWW(string url) { }
-		public bool isDone { get { return true; } }
-		public string error { get { return "No network"; } }
 		public Texture2D texture { get { return null; } }
 		public void Dispose() { }
 	}
 
 	// Nothing happens off Android.
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 }

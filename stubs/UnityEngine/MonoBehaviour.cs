@@ -28,7 +28,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in EngineHost.routines) if (ReferenceEquals(c.owner, this) && c.name == methodName) c.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in EngineHost.routines) if (ReferenceEquals(c.owner, this)) c.done = true; }
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			EngineHost.invokes.Add(new Inv { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
@@ -36,9 +35,7 @@ namespace UnityEngine
 		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -69,19 +66,18 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal string scene;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -42,7 +42,5 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 }

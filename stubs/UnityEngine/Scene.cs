@@ -1,6 +1,5 @@
 // Stand-in for Unity's SceneManager (not the real engine): scenes hold nothing; the host builds their objects.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -33,7 +32,7 @@ namespace UnityEngine.SceneManagement
 			active = op.scene;
 			if (!seen.Contains(active)) seen.Add(active);
 			EngineHost.SceneLoaded?.Invoke(active);
-			foreach (MonoBehaviour m in EngineHost.all.Where(g => !g.IsAsset && g.activeInHierarchy).SelectMany(g => g.comps).OfType<MonoBehaviour>().ToArray())
+			foreach (MonoBehaviour m in Object.FindObjectsOfType(typeof(MonoBehaviour)))
 				if (m.awoken && !m.dead) EngineHost.Msg(m, "OnLevelWasLoaded", seen.IndexOf(active));
 			op.isDone = true;
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear, easeInOutQuint }
-	public enum LoopType { none, loop, pingPong }
+	public enum LoopType { pingPong }
 
 	Hashtable args;
 	float from, to, time, elapsed;
@@ -19,7 +19,7 @@ public class iTween : MonoBehaviour
 	}
 
 	// Adds a tween to target that sends "onupdate" with the value going from "from" to "to" over
-	// "time" seconds, then "oncomplete"; a "looptype" other than none repeats it forever.
+	// "time" seconds, then "oncomplete"; with a "looptype" it goes back and forth forever.
 	public static void ValueTo(GameObject target, Hashtable args)
 	{
 		iTween t = target.AddComponent<iTween>();
@@ -33,19 +33,18 @@ public class iTween : MonoBehaviour
 	{
 		elapsed += Time.deltaTime;
 		float p = time > 0f ? Mathf.Clamp01(elapsed / time) : 1f;
-		float e = !EaseType.easeInOutQuint.Equals(args["easetype"]) ? p : p < 0.5f ? 16f * p * p * p * p * p : 1f - Mathf.Pow(2f - 2f * p, 5f) / 2f;
+		float e = !EaseType.easeInOutQuint.Equals(args["easetype"]) ? p : p < 0.5f ? 16f * p * p * p * p * p : 1f - (float)Math.Pow(2f - 2f * p, 5f) / 2f;
 		string onUpdate = args["onupdate"] as string;
 		if (onUpdate != null) gameObject.SendMessage(onUpdate, from + (to - from) * e);
 		if (p < 1f) return;
-		object loop = args["looptype"];
-		if (loop == null || LoopType.none.Equals(loop))
+		if (args["looptype"] == null)
 		{
 			string onComplete = args["oncomplete"] as string;
 			if (onComplete != null) gameObject.SendMessage(onComplete);
 			Destroy(this);
 			return;
 		}
-		if (LoopType.pingPong.Equals(loop)) { float f = from; from = to; to = f; }
+		float f = from; from = to; to = f;
 		elapsed = 0f;
 	}
 }
