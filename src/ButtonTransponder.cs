@@ -90,9 +90,9 @@ public class ButtonTransponder : MonoBehaviour
         }
     }
 
-    public void onPress(bool isPressed)
+    public void OnPress(bool isPressed)
     {
-        if (isPressed == true)
+        if (isPressed == false)
         {
             if (mode == ButtonMode.byDelegate)
             {

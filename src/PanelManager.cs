@@ -101,9 +101,9 @@ public class PanelManager : MonoBehaviour
 		{
 			// The panel that is now on top is shown again and the backdrop moves behind it; once
 			// the stack is empty the backdrop is hidden instead.
-			Vector3 tmp = panelGroup[panelSequence[panelSequence.Count-1]].transform.position ;
-			tmp.z = panelSequence.Count;
-			panelGroup[panelSequence[panelSequence.Count-1]].transform.position = tmp;
+			Vector3 tmp = panelGroup[panelSequence[panelSequence.Count-1]].transform.localPosition ;
+			tmp.z = -panelDiff * panelSequence.Count;
+			panelGroup[panelSequence[panelSequence.Count-1]].transform.localPosition = tmp;
 			
 			panelGroup[panelSequence[panelSequence.Count-1]].Show();
 			

@@ -144,7 +144,8 @@ public class CoreTests
 		pm.CloseLastPanel();
 		Assert.True(a.gameObject.activeSelf);
 		Assert.False(b.gameObject.activeSelf);
-		Assert.Equal(a.transform.position.z + 0.5f, plane.position.z);
+		At(0, 0, -5, a);
+		Assert.Equal(-4.5f, plane.position.z);
 		Assert.True(plane.gameObject.activeSelf);
 		pm.CloseLastPanel();
 		Assert.False(a.gameObject.activeSelf);

@@ -42,13 +42,13 @@ public class InGameTests
 	}
 
 	// The InGame scene: popups, sounds, stage, timer, the level manager object; then the hero and both portals.
-	static void Open(GamePlayMode mode, Action<GameObject> before = null)
+	static void Open(GamePlayMode mode, Action<GameObject> before = null, bool popupTween = false)
 	{
 		P.GameMode = mode;
 		GameHost.LoadScene("InGame", () => {
 			MessagePopup msg = GameHost.Build<MessagePopup>("MessagePopup", true);
 			msg.gameObject.AddComponent<UIPanel>();
-			GameHost.Set(msg, "animationObject", null);
+			if (!popupTween) GameHost.Set(msg, "animationObject", null);
 			GameHost.Build<PopupRoot>("PopupRoot").preloadPopupList = new PopupController[] { msg };
 			GameObject holder = new GameObject("Sound");
 			holder.SetActive(false);
@@ -161,7 +161,21 @@ public class InGameTests
 		Run(5);
 		Assert.Equal(-2f, hero.transform.position.x, 2);
 
-		lm.PauseInGame();
+		// A transponder forwards a press and a release to its delegates, or the chosen one as a message.
+		ButtonTransponder pause = new GameObject("Pause").AddComponent<ButtonTransponder>();
+		List<string> heard = new List<string>();
+		pause.onPressButton = () => heard.Add("press");
+		pause.onRelessButton = () => heard.Add("release");
+		pause.SendMessage("OnPress", true);
+		pause.SendMessage("OnPress", false);
+		Assert.Equal(new[] { "press", "release" }, heard);
+		pause.mode = ButtonTransponder.ButtonMode.byMessage;
+		pause.trigger = ButtonTransponder.ButtonAction.onPress;
+		pause.msgReceiver = lm.gameObject;
+		pause.msgCall = "PauseInGame";
+		pause.SendMessage("OnPress", false);
+		Assert.False(lm.isGamePaused());
+		pause.SendMessage("OnPress", true);
 		Assert.True(lm.isGamePaused());
 		Assert.Equal(0f, Time.timeScale);
 		float t = timer.EllapsedTime;
@@ -441,9 +455,9 @@ public class InGameTests
 		opp = null;
 		P.Gems = 10;
 		P.InGameItemQty["CI17_RevivePotion"] = 1;
-		Open(GamePlayMode.PVE);
+		Open(GamePlayMode.PVE, null, true);
 		hero.TakeDamage(1000f);
-		Run(1);
+		Run(11);
 		MessagePopup p = Popup();
 		Assert.Equal(string.Format(L("txt_ReviveHero"), L("txt_Hero01Name")), GameHost.Get<UILabel>(p, "title").text);
 		Assert.Equal(0f, Time.timeScale);
@@ -462,7 +476,7 @@ public class InGameTests
 
 		// No potion left: the offer buys one for gems.
 		um.HomePortal.TakeDamage(1000f);
-		Run(1);
+		Run(11);
 		Assert.Equal(L("txt_RevivePortal"), GameHost.Get<UILabel>(Popup(), "title").text);
 		Popup().ConfirmPressed();
 		Run(1);
@@ -472,9 +486,9 @@ public class InGameTests
 		Run(51);
 
 		hero.TakeDamage(1000f);
-		Run(1);
+		Run(11);
 		Popup().ClosePressed();
-		Run(1);
+		Run(11);
 		Assert.False(hero);
 		Assert.Equal(PlayerWinLose.Lose, lm.PlayerWinLose);
 		Character portal = um.HomePortal;

@@ -6,6 +6,8 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
+	// As in NGUI, tweens run on real time unless told to follow the time scale, so a paused game still animates.
+	public bool ignoreTimeScale = true;
 	float mFactor;
 
 	// Rewinds to the start; callers enable the tween to play it.
@@ -14,7 +16,7 @@ public abstract class UITweener : MonoBehaviour
 	// Runs from 0 to 1 over duration, then turns itself off and calls callWhenFinished on eventReceiver.
 	protected void Update()
 	{
-		mFactor = duration > 0f ? Mathf.Clamp01(mFactor + Time.deltaTime / duration) : 1f;
+		mFactor = duration > 0f ? Mathf.Clamp01(mFactor + (ignoreTimeScale ? EngineHost.FrameTime : Time.deltaTime) / duration) : 1f;
 		OnUpdate(mFactor, mFactor >= 1f);
 		if (mFactor < 1f) return;
 		enabled = false;
