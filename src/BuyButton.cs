@@ -39,6 +39,7 @@ public class BuyButton : MonoBehaviour
 
 			if(popupType == PopupType.Shop)
 			{
+				(popup as ShopPopup).SetupPackage(buyUnit);
 			}
 
 			Debug.Log("BuyButton - OnClick - " + popup);

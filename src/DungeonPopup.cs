@@ -257,6 +257,11 @@ public class DungeonPopup : PopupController
 			Manager.UpgradeManager.Purchase(buyUnit, -unlockPrice);
 			return;
 		}
+
+		// A set LevelProgress marks the dungeon bought; progress already made there is kept.
+		UserProfile profile = userProfileMgr.GetSelectedProfile();
+		profile.LevelProgress[dungeonID] = Math.Max(profile.LevelProgress[dungeonID], 1);
+		profile.SaveUserProfile();
 	}
 	#endregion
 }

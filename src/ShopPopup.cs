@@ -80,7 +80,14 @@ public class ShopPopup : PopupController {
     }
 
     public void SetupPackage(BuyUnit pUnit) {
-
+        foreach(Definition def in Manager.PackageConfig.DefParser.Definitions) {
+            if(def.GetAttributeValue("packageType") == null && def.GetAttributeValue("unitType") == pUnit.ToString()) {
+                ShopPackage package = Instantiate(shopPackage) as ShopPackage;
+                package.transform.parent = packageTable.transform;
+                package.SetupPackage(def.Key);
+            }
+        }
+        packageTable.Reposition();
     }
 
     #region Custom

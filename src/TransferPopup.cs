@@ -166,7 +166,7 @@ public class TransferPopup : PopupController {
         if(moreGemsPressed){
             // The flag is read only here, after the hide has finished, so the shop opens once this
             // popup is gone.
-            Manager.PopupManager.ShowPopup(PopupType.Shop, null, null, null);
+            (Manager.PopupManager.ShowPopup(PopupType.Shop, null, null, null) as ShopPopup).SetupPackage(BuyUnit.Gems);
             moreGemsPressed = false;
         }
     }

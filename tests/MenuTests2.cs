@@ -75,6 +75,7 @@ public class MenuTests2
 		Assert.Equal(new[] { PopupResponse.Confirm }, got);
 		Saved();
 		Assert.Equal(500, Me.Coins);
+		Assert.True(Me.IsDungeonUnlocked(2));
 		EngineHost.RunSeconds(1f);
 		Assert.False(p);
 		Assert.False(Pm.IsShowing);
@@ -221,6 +222,13 @@ public class MenuTests2
 		GameHost.ThrowCaught();
 	}
 
+	// The regular gem packages of the data, each with its icon, quantity and price.
+	static void ListsGemPackages(PopupController shop)
+	{
+		Func<ShopPackage, string> shown = p => F<UISprite>(p, "icon").spriteName + " " + Text(p, "qtyLabel") + " " + Text(p, "priceLabel");
+		Assert.Equal(new[] { "icon_gems 10 $0.99", "icon_gems 60 $4.99" }, F<UITable>(shop, "packageTable").GetComponentsInChildren<ShopPackage>().Select(shown));
+	}
+
 	static BuyButton BuyBtn(Transform root, BuyUnit unit)
 	{
 		BuyButton b = GameHost.Build<BuyButton>("Buy" + unit, false, root);
@@ -247,6 +255,7 @@ public class MenuTests2
 		Assert.True(gems.transform.Find("Add").gameObject.activeSelf);
 		GameHost.Click(gems);
 		ShopPopup shop = (ShopPopup)Pm.GetPopupByType(PopupType.Shop);
+		ListsGemPackages(shop);
 		Assert.True(F<GameObject>(shop, "freeCoinsPrefab").activeSelf);
 		Assert.False(F<GameObject>(shop, "otherOfferPrefab").activeSelf);
 		EngineHost.RunSeconds(1f);
@@ -308,7 +317,7 @@ public class MenuTests2
 		Assert.Null(Pm.GetPopupByType(PopupType.Shop));
 		EngineHost.RunSeconds(1f);
 		Assert.False(p);
-		Assert.NotNull(Pm.GetPopupByType(PopupType.Shop));
+		ListsGemPackages(Pm.GetPopupByType(PopupType.Shop));
 		GameHost.ThrowCaught();
 	}
 
