@@ -95,6 +95,7 @@ public class MenuTests2
 		Assert.False(F<UIEnhancedImageButton>(p, "buyButton").enabled);
 		p.ConfirmPressed();
 		Assert.Equal(5, Me.Gems);
+		Assert.False(Me.IsDungeonUnlocked(3));
 		Assert.Equal(PopupResponse.Confirm, got[0]);
 		EngineHost.RunSeconds(1f);
 
@@ -104,6 +105,7 @@ public class MenuTests2
 		p.ConfirmPressed();
 		Saved();
 		Assert.Equal(1000, Me.Coins);
+		Assert.False(Me.IsDungeonUnlocked(2));
 		EngineHost.RunSeconds(1f);
 
 		p = Dungeon(1, got);
