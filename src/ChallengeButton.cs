@@ -20,6 +20,9 @@ public class ChallengeButton : MonoBehaviour
 
 	public void OnClick()
 	{
-		lobby.PressChallengeButton();
+		if (lobby.CheckEnoughPvpPoint())
+		{
+			lobby.PressChallengeButton();
+		}
 	}
 }

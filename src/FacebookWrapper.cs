@@ -21,6 +21,19 @@ public class FacebookWrapper : MonoBehaviour
 		return FacebookSdk.SessionValid;
 	}
 
+	/// <summary>
+	/// The signed-in player's own id and name.
+	/// </summary>
+	public string UserId
+	{
+		get { return FacebookSdk.UserId; }
+	}
+
+	public string UserName
+	{
+		get { return FacebookSdk.UserName; }
+	}
+
 	public void LoginWithRequestedPermissions(string[] permissions)
 	{
 		FacebookSdk.Login(permissions, delegate(P31Error error)

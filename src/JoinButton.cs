@@ -21,6 +21,10 @@ public class JoinButton : MonoBehaviour
 
 	public void OnClick()
 	{
+		if (!lobby.CheckEnoughPvpPoint())
+		{
+			return;
+		}
 		lobby.JoiningRoomName = roomName;
 		Manager.NetworkEventManager.JoinRoom(roomName);
 		lobby.PressJoinButton();

@@ -239,8 +239,8 @@ public class Lobby : MonoBehaviour {
       if (Manager.NetworkEventManager.StartGameState == StartGameState.None) {
         Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
       }
-      // Only the host gets the start button, and only on the ready page.
-      if (Manager.PhotonNetworkManager.IsHost() && !show) {
+      // Only the host or a FakePVP match gets the start button, and only on the ready page.
+      if ((Manager.PhotonNetworkManager.IsHost() || Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP) && !show) {
         startButton.Visible = true;
       } else {
         startButton.Visible = false;
@@ -533,6 +533,15 @@ public class Lobby : MonoBehaviour {
       ok = false;
     }
     return ok;
+  }
+
+  // return false if the not-enough-points popup has been shown
+  public bool CheckEnoughPvpPoint() {
+    if (!Manager.UserProfileManager.EnoughPvpPoint()) {
+      ShowPvpPointNotEnoughErrorPoup();
+      return false;
+    }
+    return true;
   }
 
   public void ShowNetworkErrorPoup(string title, string message) {

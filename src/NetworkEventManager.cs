@@ -37,7 +37,8 @@ public class NetworkEventManager : MonoBehaviour
 
 	public Lobby Lobby { get; set; }
 	/// <summary>
-	/// Shown once by the next Lobby.Start.
+	/// A disconnect or the opponent leaving away from the lobby (setting up the army, say): shown
+	/// once by the next Lobby.Start.
 	/// </summary>
 	public string PendingMessage { get; set; }
 	public StartGameState StartGameState { get; set; }
@@ -116,8 +117,9 @@ public class NetworkEventManager : MonoBehaviour
 	{
 		createRetry = retry;
 		ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
-		properties["HostPlayer"] = PlayerName;
-		properties["HostPlayerID"] = string.Empty;
+		FacebookWrapper signIn = Manager.FacebookWrapper;
+		properties["HostPlayer"] = signIn.IsSessionValid() ? signIn.UserName : PlayerName;
+		properties["HostPlayerID"] = signIn.IsSessionValid() ? signIn.UserId : string.Empty;
 		properties["AllowJoin"] = true;
 		ShareProfile();
 		Manager.PhotonNetworkManager.OpCreateRoom(roomSerial == 0 ? PlayerName : PlayerName + " " + roomSerial, 2, properties);
@@ -201,12 +203,30 @@ public class NetworkEventManager : MonoBehaviour
 			{
 				Manager.PhotonNetworkManager.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", PlayerName);
 			}
+			else
+			{
+				PendingMessage = Localization.instance.Get("txt_PlayerDisconnectLobby");
+			}
+			break;
+		case PhotonNetworkEvent.PlayerDisconnected:
+			if (!InLobby())
+			{
+				PendingMessage = Localization.instance.Get("txt_OpponentDisconnectLobby");
+			}
 			break;
 		case PhotonNetworkEvent.JoinedRoom:
 			roomSerial = 0;
 			StartGameState = StartGameState.None;
 			ClientStartState = StartGameState.None;
 			ClientReady = false;
+			// A signed-in guest shows in the room as its client player, so its friends find it.
+			if (!Manager.PhotonNetworkManager.IsHost() && Manager.FacebookWrapper.IsSessionValid())
+			{
+				ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
+				properties["ClientPlayer"] = Manager.FacebookWrapper.UserName;
+				properties["ClientPlayerID"] = Manager.FacebookWrapper.UserId;
+				Manager.PhotonNetworkManager.OpSetCustomPropertiesOfRoom(properties);
+			}
 			break;
 		case PhotonNetworkEvent.PlayerConnected:
 			object profile = Manager.PhotonNetworkManager.CurrentRoom.Players[(int)data].CustomProperties[ParamKeyLobby.PVPProfile];

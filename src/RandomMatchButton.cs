@@ -20,6 +20,9 @@ public class RandomMatchButton : MonoBehaviour
 
 	public void OnClick()
 	{
-		lobby.PressRandomMatchButton();
+		if (lobby.CheckEnoughPvpPoint())
+		{
+			lobby.PressRandomMatchButton();
+		}
 	}
 }

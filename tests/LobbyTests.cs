@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
@@ -117,18 +118,41 @@ public class LobbyTests
 		GameHost.ThrowCaught();
 	}
 
+	// Another device's client, in the lobby.
+	static PhotonNetworkManager Client()
+	{
+		PhotonNetworkManager client = new PhotonNetworkManager();
+		client.ConnectToMaster("x", "1.0", "opp");
+		for (int i = 0; i < 3; i++) client.Service();
+		return client;
+	}
+
 	static void Opp(string room = null)
 	{
 		got = new List<Hashtable>();
-		opp = new PhotonNetworkManager();
+		opp = Client();
 		opp.CustomEventHandler += (code, table) => got.Add(table);
 		oppProfile = new PVPProfile(false, false);
 		oppProfile.HeroKey = "Hero3";
 		oppProfile.PlayerName = "Opp";
 		opp.LocalPlayer.CustomProperties[ParamKeyLobby.PVPProfile] = oppProfile;
-		opp.ConnectToMaster("x", "1.0", "opp");
-		for (int i = 0; i < 3; i++) opp.Service();
 		if (room != null) Host(room, "Opp");
+	}
+
+	// The game's own code runs on another device: its client stands in for this one meanwhile.
+	static void On(PhotonNetworkManager client, Action act)
+	{
+		FieldInfo field = typeof(Manager).GetField("photonNetworkManager", BindingFlags.NonPublic | BindingFlags.Static);
+		object own = field.GetValue(null);
+		field.SetValue(null, client);
+		act();
+		field.SetValue(null, own);
+	}
+
+	static void SignIn(string id, string name)
+	{
+		Prime31.FacebookSdk.UserId = id;
+		Prime31.FacebookSdk.UserName = name;
 	}
 
 	static void Host(string room, string hostName)
@@ -323,6 +347,22 @@ public class LobbyTests
 		Assert.True(lobby.showLobby);
 		Run(3);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
+
+		// Away setting up the army, the opponent leaving or a disconnect is told back in the lobby.
+		GameHost.Click(F<RandomMatchButton>(lobby, "randomMatchButton"));
+		Run(3);
+		GameHost.LoadScene("SelectMenu");
+		opp.LeaveRoom();
+		Run(3);
+		Open();
+		Run(1);
+		Assert.Equal(L("txt_OpponentDisconnectLobby"), PopupText());
+		GameHost.LoadScene("SelectMenu");
+		GameServerStandIn.Drop(Net);
+		Run(1);
+		Open();
+		Run(1);
+		Assert.Equal(L("txt_PlayerDisconnectLobby"), PopupText());
 	}
 
 	[Fact]
@@ -357,6 +397,16 @@ public class LobbyTests
 		Assert.Equal(Color.white, theirs[enemy].color);
 		Assert.True(theirs[enemy].GetComponent<Renderer>().enabled);
 		Assert.Equal(Upm.EnemyProfile.PlayerName, F<UILabel>(rp.EnemyInfo, "playerName").text);
+
+		// Back from setting up the army, the start button shows and a press loads the battle.
+		lobby.StartButton.OnPress(true);
+		Assert.Equal(Scene.SelectionMenu, Next);
+		GameHost.LoadScene("SelectMenu");
+		Open();
+		Run(1);
+		Assert.True(lobby.StartButton.Visible);
+		lobby.StartButton.OnPress(true);
+		Assert.Equal(Scene.PlayGame, Next);
 	}
 
 	[Fact]
@@ -365,6 +415,18 @@ public class LobbyTests
 		Start();
 		Open();
 		Run(3);
+		// Too few points: each match button shows the popup and starts nothing.
+		Upm.PvpPoint = 29f;
+		JoinButton join = GameHost.Build<JoinButton>("Join");
+		join.SetupButton(lobby, "Room");
+		foreach (Component button in new Component[] { F<ChallengeButton>(lobby, "challengeButton"), F<RandomMatchButton>(lobby, "randomMatchButton"), join })
+		{
+			GameHost.Click(button);
+			Assert.False(lobby.PendingCreateRoom || lobby.JoinRandomMatch || lobby.JoiningRoomName != "");
+			Assert.Equal(string.Format(L("txt_EnergyNotEnough"), L("txt_Hero01Name"), L("txt_EPPotion")), PopupText());
+			Answer(PopupResponse.Confirm);
+		}
+		Upm.PvpPoint = 90f;
 		StartButton start = lobby.StartButton;
 		UILabel label = F<UILabel>(start, "labelText");
 		Nem.StartGameState = StartGameState.WaitingSetup;
@@ -522,7 +584,7 @@ public class LobbyTests
 		Run(1);
 		Assert.Equal(0.5f, fill.fillAmount);
 		Assert.Equal("2:00", time.text);
-		Assert.True(Shown(arrow) && potion.Visible);
+		Assert.True(Shown(arrow) && potion.Visible && F<UISprite>(potion, "backgoundImage").enabled);
 		Run(55);
 		Assert.Equal("1:55", time.text);
 		Run(1150);
@@ -550,30 +612,34 @@ public class LobbyTests
 		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
 		Prime31.FacebookSdk.FriendsReply = "{\"data\":[{\"id\":\"1\",\"name\":\"Ann\",\"picture\":{\"data\":{\"url\":\"\"}}},"
 			+ "{\"id\":\"2\",\"name\":\"Bob\",\"picture\":{\"data\":{\"url\":\"\"}}}]}";
+		// Ann's device makes its room with the game's own CreateRoom; this one is Bob's.
 		Opp();
-		Host("AnnRoom", "Ann");
+		SignIn("1", "Ann");
+		On(opp, () => Nem.CreateRoom());
+		SignIn("2", "Bob");
 		Open();
 		Run(8);
 		Assert.Equal(ClientState.JoinedLobby, Net.State);
 		FriendList fl = lobby.FriendList;
-		Assert.Equal(new[] { "AnnRoomHostPlayer" }, fl.PlayerList.Keys);
-		FriendListItem item = fl.PlayerList["AnnRoomHostPlayer"];
+		string room = Nem.PlayerName;
+		Assert.Equal(new[] { room + "HostPlayer" }, fl.PlayerList.Keys);
+		FriendListItem item = fl.PlayerList[room + "HostPlayer"];
 		Assert.Equal("Ann", F<UILabel>(item, "playerName").text);
 		JoinButton join = F<JoinButton>(item, "button");
 		Assert.True(Shown(join));
-
-		opp.LeaveRoom();
-		opp.Service();
-		Host("BobRoom", "Bob");
+		GameHost.Click(join);
+		Assert.Equal(room, lobby.JoiningRoomName);
 		Run(3);
-		Assert.Equal(new[] { "BobRoomHostPlayer" }, fl.PlayerList.Keys);
-		Assert.False(item);
-		item = fl.PlayerList["BobRoomHostPlayer"];
-		GameHost.Click(F<JoinButton>(item, "button"));
-		Assert.Equal("BobRoom", lobby.JoiningRoomName);
-		Run(3);
-		Assert.Equal("BobRoom", Net.CurrentRoom.Name);
+		Assert.Equal(room, Net.CurrentRoom.Name);
 		Assert.False(Shown(item));
 		Assert.False(lobby.showLobby);
+
+		// Another friend's lobby lists Bob as Ann's guest; once both have left, the items go.
+		On(Client(), fl.UpdateRoomList);
+		Assert.Equal("Bob", F<UILabel>(fl.PlayerList[room + "ClientPlayer"], "playerName").text);
+		opp.LeaveRoom();
+		Run(5);
+		Assert.Empty(fl.PlayerList);
+		Assert.False(item);
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK reached through Prime31: no session until a test accepts a login; the friends reply and posts are kept for tests.
+// Stands in for the Facebook SDK reached through Prime31: no session until a test accepts a login; the signed-in user, the friends reply and posts are kept for tests.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,11 +14,14 @@ namespace Prime31
 		// The "me/friends" reply: {"data":[{"id":..,"name":..,"picture":{"data":{"url":..}}}]}.
 		public static string FriendsReply = EmptyFriends;
 		public static readonly List<string> Posts = new List<string>();
+		// The signed-in user, as a test logs in: the session's own id and name.
+		public static string UserId, UserName;
 
 		public static void Reset()
 		{
 			SessionValid = AcceptNextLogin = false;
 			FriendsReply = EmptyFriends;
+			UserId = UserName = null;
 			Posts.Clear();
 		}
 

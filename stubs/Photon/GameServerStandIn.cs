@@ -136,6 +136,15 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			return true;
 		}
 
+		internal static bool SetRoomProperties(LoadBalancingClient client, Hashtable properties)
+		{
+			Game game = GameOf(client);
+			if (game == null) return false;
+			foreach (System.Collections.DictionaryEntry entry in properties) game.Room.CustomProperties[entry.Key] = entry.Value;
+			RoomsChanged();
+			return true;
+		}
+
 		private static void Fail(LoadBalancingClient client, OperationCode operation, short returnCode)
 		{
 			if (!online.Contains(client)) return;

@@ -94,6 +94,12 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			return State == ClientState.Joined && Send(ClientState.DisconnectingFromGameserver, () => GameServerStandIn.LeaveRoom(this));
 		}
 
+		/// <summary>Adds to the properties of the room this client is in; the lobby's room lists show them.</summary>
+		public bool OpSetCustomPropertiesOfRoom(Hashtable gameProperties)
+		{
+			return State == ClientState.Joined && GameServerStandIn.SetRoomProperties(this, gameProperties);
+		}
+
 		/// <summary>The other players of the room receive a copy of the data on their next Service().</summary>
 		public bool OpRaiseEvent(byte eventCode, object customEventContent)
 		{
