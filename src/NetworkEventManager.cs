@@ -37,8 +37,8 @@ public class NetworkEventManager : MonoBehaviour
 
 	public Lobby Lobby { get; set; }
 	/// <summary>
-	/// A disconnect or the opponent leaving away from the lobby (setting up the army, say): shown
-	/// once by the next Lobby.Start.
+	/// A disconnect or the opponent leaving away from the lobby while a match is set up (the army
+	/// setup, say): shown once by the next Lobby.Start.
 	/// </summary>
 	public string PendingMessage { get; set; }
 	public StartGameState StartGameState { get; set; }
@@ -191,6 +191,15 @@ public class NetworkEventManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// From the ready page until the match starts (WaitingSetup onwards); the battle reports its
+	/// own disconnects, and the lobby view sets the state back to Normal.
+	/// </summary>
+	private bool SettingUpMatch()
+	{
+		return StartGameState > StartGameState.Normal;
+	}
+
+	/// <summary>
 	/// Subscribed before any screen, so it sees each event first.
 	/// </summary>
 	private void HandleNetworkEvent(PhotonNetworkEvent e, object data)
@@ -203,13 +212,13 @@ public class NetworkEventManager : MonoBehaviour
 			{
 				Manager.PhotonNetworkManager.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", PlayerName);
 			}
-			else
+			else if (SettingUpMatch())
 			{
 				PendingMessage = Localization.instance.Get("txt_PlayerDisconnectLobby");
 			}
 			break;
 		case PhotonNetworkEvent.PlayerDisconnected:
-			if (!InLobby())
+			if (!InLobby() && SettingUpMatch())
 			{
 				PendingMessage = Localization.instance.Get("txt_OpponentDisconnectLobby");
 			}

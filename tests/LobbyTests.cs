@@ -357,12 +357,24 @@ public class LobbyTests
 		Open();
 		Run(1);
 		Assert.Equal(L("txt_OpponentDisconnectLobby"), PopupText());
+		Answer(PopupResponse.Confirm);
+		Host("OppRoom", "Opp");
+		GameHost.Click(F<RandomMatchButton>(lobby, "randomMatchButton"));
+		Run(3);
 		GameHost.LoadScene("SelectMenu");
 		GameServerStandIn.Drop(Net);
 		Run(1);
 		Open();
 		Run(1);
 		Assert.Equal(L("txt_PlayerDisconnectLobby"), PopupText());
+		// Out of a match, nothing is kept for the lobby.
+		Answer(PopupResponse.Confirm);
+		Run(3);
+		GameHost.LoadScene("SelectMenu");
+		GameServerStandIn.Drop(Net);
+		Run(1);
+		Assert.Equal(ClientState.Disconnected, Net.State);
+		Assert.Null(Nem.PendingMessage);
 	}
 
 	[Fact]
