@@ -178,6 +178,13 @@ public class BannerPopup : PopupController
 		Destroy(gameObject);		
 	}
 	
+	// The banner's own material and texture go with the popup.
+	void OnDestroy()
+	{
+		if (mMat != null) Destroy(mMat);
+		if (mTex != null) Destroy(mTex);
+	}
+	
 	public override void ConfirmPressed()
 	{
 		// A button that is inactive in the hierarchy was hidden by setup, so its press is ignored.

@@ -183,7 +183,7 @@ public class DropItemsManager : MonoBehaviour {
 			
 			// Whether the key came from the basic table decides if the quantity and the
 			// per-resource counter apply.
-			StartDropItem(deadCharacter, dropItemKey,deadCharacter.BasicItemDict.ContainsKey(dropItemKey),false);
+			StartDropItem(deadCharacter, dropItemKey,deadCharacter.BasicItemDict != null && deadCharacter.BasicItemDict.ContainsKey(dropItemKey),false);
 			
 		}
 			
@@ -404,20 +404,24 @@ public class DropItemsManager : MonoBehaviour {
 		
 		List<string> forceDropItemList = new List<string>();
 		
+		if (deadChar.BasicItemDict != null) {
 		foreach(KeyValuePair<string, Dictionary<string, string>> basicItem in deadChar.BasicItemDict){
 			if (float.Parse(basicItem.Value[KEY_ITEM_PROB]) >= 1){
 				forceDropItemList.Add(basicItem.Key);
 			}
 		}
+		}
+		if (deadChar.ItemList != null) {
 		foreach(KeyValuePair<string, float> dropItem in deadChar.ItemList){
 			if (dropItem.Value >= 1){
 				forceDropItemList.Add(dropItem.Key);
 			}
 		}
+		}
 		
 		for (int i=0; i<forceDropItemList.Count; i++){
 			Debug.Log("forceDropItemList  " + forceDropItemList[i]);
-			StartDropItem(deadChar,forceDropItemList[i], deadChar.BasicItemDict.ContainsKey(forceDropItemList[i]),true);
+			StartDropItem(deadChar,forceDropItemList[i], deadChar.BasicItemDict != null && deadChar.BasicItemDict.ContainsKey(forceDropItemList[i]),true);
 		}
 		
 		return forceDropItemList.Count > 0;

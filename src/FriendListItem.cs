@@ -63,6 +63,8 @@ public class FriendListItem : MonoBehaviour
     yield return www;
     this.mTex = www.texture;
     if (this.mTex != null) {
+      // The material and texture of an earlier load are released once replaced.
+      Material oldMat = this.mMat;
       if (this.profilePicture.material == null) {
         // This fallback shader is used when the widget has no material assigned.
         this.mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
@@ -70,8 +72,13 @@ public class FriendListItem : MonoBehaviour
         this.mMat = new Material(this.profilePicture.material);
       }
       this.profilePicture.material = this.mMat;
+      if (oldMat != null) {
+        Destroy(oldMat.mainTexture);
+        Destroy(oldMat);
+      }
 
       this.mMat.mainTexture = this.mTex;
+      this.profilePicture.enabled = true;
       this.profilePicture.MakePixelPerfect();
     }
     www.Dispose();

@@ -56,11 +56,11 @@ public class ItemManager : MonoBehaviour {
 		
 		slotItemQty = userProfile.InGameItemQty;
 		
-		try {
-								
 			List<string> activitedItemList = userProfile.ActivatedItem;
 			
+			// A failing item is skipped alone; the others still act and the stock is saved.
 			for (int ii=0; ii<activitedItemList.Count; ii++) {
+				try {
 				Definition itemDef = itemConfig.GetDefinitionByInternalKey(activitedItemList[ii]);
 				string itemType = itemDef.GetAttributeValue("itemType");
 				ItemType activitedItemType = (ItemType)Enum.Parse(typeof(ItemType),itemType);
@@ -84,14 +84,14 @@ public class ItemManager : MonoBehaviour {
 					// saved right after the loop.
 					userProfile.BeforeGameItemQty[itemDef.Key] -= 1;
 				}				
+				}
+				catch (System.Exception e)
+				{
+					UnityEngine.Debug.Log("** EXCEPTION " + e.Message);
+				}
 			}
 			
 			userProfile.SaveBeforeGameItemQty();
-		}
-		catch (System.Exception e)
-		{
-            UnityEngine.Debug.Log("** EXCEPTION " + e.Message);
-        }
         RefreshItemDict();
 	}
 	

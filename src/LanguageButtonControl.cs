@@ -20,7 +20,8 @@ public class LanguageButtonControl : MonoBehaviour
 	{
 		foreach (UIButtonEventDispatcher eventDispatcher in langButtonDispatchers)
 		{
-			// Handlers are added on every enable and nothing shown removes them.
+			// Removed first, so that every enable leaves one handler on each button.
+			eventDispatcher.ClickHandler -= HandleLanguageButtonClick;
 			eventDispatcher.ClickHandler += HandleLanguageButtonClick;
 		}
 		selectedLanguage = Localization.instance.currentLanguage;

@@ -151,6 +151,7 @@ public class LevelManager : MonoBehaviour
     #region Clear function from event
     public void ClearFunctionFromEvent()
     {
+        Manager.PhotonNetworkManager.EventHandler -= HandleNetworkEvent;
         Manager.PhotonNetworkManager.CustomEventHandler -= HandleStartGameReady;
         Manager.PhotonNetworkManager.CustomEventHandler -= HandleResponseGameReady;
         Manager.PhotonNetworkManager.CustomEventHandler -= HandleRequestGameEnd;
@@ -235,7 +236,7 @@ public class LevelManager : MonoBehaviour
             }
             else
             {
-                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, PlayerWinLose.Win);
+                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, PlayerWinLose.Draw);
             }
 
             if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP)

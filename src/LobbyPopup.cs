@@ -267,9 +267,10 @@ public class LobbyPopup : PopupController
 
 	public void CompleteCountDown()
 	{
-		Hide();
 		// FinishHide sends PopupResponse.Timesup only when this flag is set, so a popup hidden any
-		// other way reports no time-out.
+		// other way reports no time-out. It is set before Hide, which without an animation object
+		// runs FinishHide at once.
 		isCompleteCountDown = true;
+		Hide();
 	}
 }

@@ -266,7 +266,7 @@ public class MessagePopup : PopupController {
 				cancelButton.target.enabled = true;
 				cancelButton.gameObject.SetActive(true);
 				cancelButtonLabel.text = pDef.GetAttributeValue("CancelButtonLabel");
-				okButton.transform.localPosition = new Vector3(120f, 0f, 0f);
+				if (okButton != null) okButton.transform.localPosition = new Vector3(120f, 0f, 0f);
 				cancelButton.transform.localPosition = new Vector3(-120f, 0f, 0f);
 			}
 

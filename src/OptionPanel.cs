@@ -55,8 +55,8 @@ public class OptionPanel : MonoBehaviour {
   }
 
   /// <summary>
-  /// Click handlers are added on every enable and never removed here, so each disable and re-enable
-  /// cycle adds another subscription to the same button.
+  /// Click handlers are added on every enable, each removed first so that a disable and re-enable
+  /// cycle leaves one subscription on each button.
   /// </summary>
   void OnEnable() {
     this.versionLabel.text = Manager.Version;
@@ -66,6 +66,7 @@ public class OptionPanel : MonoBehaviour {
       // The store is compared by enum name as a string; on any other store the achievements button
       // is hidden and gets no handler.
       if (Manager.CurrentStore == Enum.GetName(typeof(Manager.Store), Manager.Store.Amazon)) {
+        achComponent.ClickHandler -= HandleAchButtonClick;
         achComponent.ClickHandler += HandleAchButtonClick;
       } else {
         achButton.SetActive(false);
@@ -74,27 +75,32 @@ public class OptionPanel : MonoBehaviour {
     
     var backButtonComponent = this.backButton.GetComponent<UIButtonEventDispatcher>();
     if (backButtonComponent != null) {
+      backButtonComponent.ClickHandler -= HandleBackButtonClick;
       backButtonComponent.ClickHandler += HandleBackButtonClick;
     }
     
     var soundButtonComponent = this.soundButton.GetComponent<UIButtonEventDispatcher>();
     if (soundButtonComponent != null) {
+      soundButtonComponent.ClickHandler -= HandleSoundButtonClick;
       soundButtonComponent.ClickHandler += HandleSoundButtonClick;
     }
     this.soundButtonTween = this.soundButton.GetComponent<TweenPosition>();
     
     var tutorialButtonComponent = this.tutorialButton.GetComponent<UIButtonEventDispatcher>();
     if (tutorialButtonComponent != null) {
+      tutorialButtonComponent.ClickHandler -= HandleTutorialButtonClick;
       tutorialButtonComponent.ClickHandler += HandleTutorialButtonClick;
     }
 
     var languageButtonComponent = this.languageButton.GetComponent<UIButtonEventDispatcher>();
     if (languageButtonComponent != null) {
+      languageButtonComponent.ClickHandler -= LanguageButtonClick;
       languageButtonComponent.ClickHandler += LanguageButtonClick;
     }
 
     var csButtonComponent = this.csButton.GetComponent<UIButtonEventDispatcher>();
     if (csButtonComponent != null) {
+      csButtonComponent.ClickHandler -= HandleCSButtonClick;
       csButtonComponent.ClickHandler += HandleCSButtonClick;
     }
 

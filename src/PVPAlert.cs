@@ -127,8 +127,9 @@ public class PVPAlert : MonoBehaviour
         {
             pvpAlertSprite.enabled = true;
         }
-        // Alpha goes from 0.3 to 1 and back each second; repeated Joined events start another
-        // tween on the same object.
+        // Alpha goes from 0.3 to 1 and back each second; a repeated Joined event replaces the
+        // running tween.
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", 0.3, "to", 1, "time", 1f, "looptype", iTween.LoopType.pingPong, "easetype", iTween.EaseType.easeInOutQuint, "onupdate", "SetSpriteColor"));
     }
 

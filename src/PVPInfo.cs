@@ -48,11 +48,12 @@ public class PVPInfo : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        RefreshInfo();
-
-        // The enemy panel is filled once, then hidden until the ready page shows it.
+        // The enemy panel is hidden until the ready page shows it, before it is filled, so that its
+        // picture loads only once it is shown and refreshed.
         if (!isPlayer)
             gameObject.SetActive(false);
+
+        RefreshInfo();
     }
 
     public void RefreshInfo()
@@ -151,12 +152,18 @@ public class PVPInfo : MonoBehaviour
         if (mTex != null)
         {
             // A new material is made for each load so the downloaded texture does not change a
-            // shared material.
+            // shared material; the one of an earlier load is released with its texture.
+            Material oldMat = mMat;
             if (profilePicture.material == null)
                 mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
             else
                 mMat = new Material(profilePicture.material);
             profilePicture.material = mMat;
+            if (oldMat != null)
+            {
+                Destroy(oldMat.mainTexture);
+                Destroy(oldMat);
+            }
             mMat.mainTexture = mTex;
             profilePicture.MakePixelPerfect();
         }

@@ -66,16 +66,16 @@ public class ReviveManager : MonoBehaviour {
 		}
 		 
 
-		// Without enough gems no popup appears and the unit dies, even if a potion is owned.
-		if(userProfile.Gems < priceToRevive){
-			targetUnit.ProcessRevive(false);
-			isReviving = false;
-			return;
-		}
-
 		int revivePotionQty = 0;
 		if(userProfile.InGameItemQty.ContainsKey(reviveItemKey)){
 			revivePotionQty = userProfile.InGameItemQty[reviveItemKey];
+		}
+
+		// Without a potion and without enough gems to buy one, no popup appears and the unit dies.
+		if(revivePotionQty == 0 && userProfile.Gems < priceToRevive){
+			targetUnit.ProcessRevive(false);
+			isReviving = false;
+			return;
 		}
 		
 		reviveTargetName = targetUnit.SummonName;

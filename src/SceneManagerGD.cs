@@ -112,7 +112,6 @@ public class SceneManagerGD : MonoBehaviour {
 			Manager.PanelManager.ResetPanelManager();
 			
 			if(isAsync){
-				// The async path loads nextScene, not this method's scene argument.
 				StartCoroutine(LoadingScene(scene));
 			}else{
 				UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName[scene]);
@@ -128,7 +127,7 @@ public class SceneManagerGD : MonoBehaviour {
 		if(isLoading){
 			UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName[Scene.Loading]);
 		}else{
-			async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName[nextScene]);
+			async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName[scene]);
 		}
 
 		

@@ -90,6 +90,7 @@ public class TestFacebookGUI : MonoBehaviour
 		{
 			var tex = new Texture2D( Screen.width, Screen.height, TextureFormat.RGB24, false );
 			tex.ReadPixels( new Rect( 0, 0, Screen.width, Screen.height ), 0, 0, false );
+			Destroy( tex );
 		
 
 

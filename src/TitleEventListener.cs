@@ -47,34 +47,41 @@ public class TitleEventListener : MonoBehaviour {
     }
 
     private void OnEnable() {
-        // Buttons without a UIButtonEventDispatcher stay unwired, with no error.
+        // Buttons without a UIButtonEventDispatcher stay unwired, with no error. Each handler is
+        // removed before it is added, so that every enable leaves one.
         UIButtonEventDispatcher startBtEvent = startBt.GetComponent<UIButtonEventDispatcher>();
         if (startBtEvent != null) {
+            startBtEvent.ClickHandler -= this.OnClickStartGame;
             startBtEvent.ClickHandler += this.OnClickStartGame;
         }
 
         UIButtonEventDispatcher optionBtEvent = optionBt.GetComponent<UIButtonEventDispatcher>();
         if (optionBtEvent != null) {
+            optionBtEvent.ClickHandler -= this.OnClickOption;
             optionBtEvent.ClickHandler += this.OnClickOption;
         }
 
         UIButtonEventDispatcher moregameBtEvent = moregameBt.GetComponent<UIButtonEventDispatcher>();
         if (moregameBtEvent != null) {
+            moregameBtEvent.ClickHandler -= this.OnClickMoreGame;
             moregameBtEvent.ClickHandler += this.OnClickMoreGame;
         }
 
         UIButtonEventDispatcher likeBtEvent = likeBt.GetComponent<UIButtonEventDispatcher>();
         if (likeBtEvent != null) {
+            likeBtEvent.ClickHandler -= this.OnClickLike;
             likeBtEvent.ClickHandler += this.OnClickLike;
         }
 
         UIButtonEventDispatcher privacyBtEvent = privacyBt.GetComponent<UIButtonEventDispatcher>();
         if (privacyBtEvent != null) {
+            privacyBtEvent.ClickHandler -= this.OnClickPrivacy;
             privacyBtEvent.ClickHandler += this.OnClickPrivacy;
         }
 
         UIButtonEventDispatcher advBtEvent = advBt.GetComponent<UIButtonEventDispatcher>();
         if (advBtEvent != null) {
+            advBtEvent.ClickHandler -= this.OnClickAdv;
             advBtEvent.ClickHandler += this.OnClickAdv;
         }
     }

@@ -113,23 +113,29 @@ public class UserProfilePanel : MonoBehaviour {
 		}
 	}
 	
+	// Each handler is removed before it is added, so that every enable leaves one.
 	public void OnEnable()
 	{
 		UIButtonEventDispatcher backButtonEvent = backButton.GetComponent<UIButtonEventDispatcher>();
+		if(backButtonEvent != null) backButtonEvent.ClickHandler -= HandleBackButtonClick;
 		if(backButtonEvent != null) backButtonEvent.ClickHandler += HandleBackButtonClick;
 		
 		UIButtonEventDispatcher continueButtonEvent = continueButton.GetComponent<UIButtonEventDispatcher>();
+		if(continueButtonEvent != null) continueButtonEvent.ClickHandler -= HandleContinueButtonClick;
 		if(continueButtonEvent != null) continueButtonEvent.ClickHandler += HandleContinueButtonClick;
 		
 		// left and right button
 		UIButtonEventDispatcher leftButtonEvent = leftButton.GetComponent<UIButtonEventDispatcher>();
+		if(leftButtonEvent != null) leftButtonEvent.ClickHandler -= OnClickArrowLeft;
 		if(leftButtonEvent != null) leftButtonEvent.ClickHandler += OnClickArrowLeft;
 		
 		UIButtonEventDispatcher rightButtonEvent = rightButton.GetComponent<UIButtonEventDispatcher>();
+		if(rightButtonEvent != null) rightButtonEvent.ClickHandler -= OnClickArrowRight;
 		if(rightButtonEvent != null) rightButtonEvent.ClickHandler += OnClickArrowRight;
 		
 		// reset button
 		UIButtonEventDispatcher resetButtonEvent = resetButton.GetComponent<UIButtonEventDispatcher>();
+		if(resetButtonEvent != null) resetButtonEvent.ClickHandler -= HandleResetButtonClick;
 		if(resetButtonEvent != null) resetButtonEvent.ClickHandler += HandleResetButtonClick;
 	}
 	

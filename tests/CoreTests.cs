@@ -81,6 +81,10 @@ public class CoreTests
 		sm.LoadSceneWithLoadingScreen(Scene.Title);
 		EngineHost.RunFrame();
 		Assert.Equal("Title", Active);
+		// A direct async load opens its own scene, not the last transition's.
+		sm.LoadSceneAsync(Scene.Lobby);
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal("Lobby", Active);
 		GameHost.ThrowCaught();
 	}
 

@@ -275,6 +275,13 @@ public class InGameTests
 		Assert.Equal(PlayerWinLose.Lose, (PlayerWinLose)end[ParamKeyGameEnd.PlayerWinLose]);
 		Assert.Equal(0, end[ParamKeyGameEnd.PVPAwardPoint]);
 		Assert.Equal(new[] { END }, fsm.SentEvents);
+
+		// Once the level is gone, a later disconnect no longer reaches it.
+		GameHost.LoadScene("Map");
+		ExitGames.Client.Photon.LoadBalancing.GameServerStandIn.Drop(opp);
+		opp = null;
+		Run(2);
+		Assert.Equal(0, fsm.FsmVariables.GetFsmInt("playerDisconnect").Value);
 	}
 
 	[Fact]
@@ -453,7 +460,8 @@ public class InGameTests
 	{
 		GameHost.Start();
 		opp = null;
-		P.Gems = 10;
+		// A potion alone pays for the revive, whatever the gems.
+		P.Gems = 0;
 		P.InGameItemQty["CI17_RevivePotion"] = 1;
 		Open(GamePlayMode.PVE, null, true);
 		hero.TakeDamage(1000f);
@@ -475,6 +483,7 @@ public class InGameTests
 		Assert.Null(hero.GetComponent<InvincibleBuff>());
 
 		// No potion left: the offer buys one for gems.
+		P.Gems = 10;
 		um.HomePortal.TakeDamage(1000f);
 		Run(11);
 		Assert.Equal(L("txt_RevivePortal"), GameHost.Get<UILabel>(Popup(), "title").text);

@@ -568,6 +568,11 @@ public class LobbyTests
 		p.ConfirmPressed();
 		EngineHost.RunSeconds(5f);
 		Assert.Equal(new[] { PopupResponse.Timesup, PopupResponse.Confirm }, answers);
+		// Without a hide animation the popup hides at once and still answers Timesup.
+		GameHost.Set(UnityEngine.Object.FindObjectOfType<PopupRoot>().preloadPopupList[1], "animationObject", null);
+		Manager.PopupManager.ShowPopup(answers.Add, def);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(PopupResponse.Timesup, answers.Last());
 		GameHost.ThrowCaught();
 	}
 

@@ -339,6 +339,11 @@ public class MenuTests
 
 		Tap(o, "csButton");
 		Assert.Equal(1, Asked("ShowCustomerSupport"));
+		// Leaving and coming back wires each button once again.
+		o.gameObject.SetActive(false);
+		o.gameObject.SetActive(true);
+		Tap(o, "csButton");
+		Assert.Equal(2, Asked("ShowCustomerSupport"));
 		for (int pass = 0; pass < 2; pass++)
 		{
 			Tap(o, "languageButton");

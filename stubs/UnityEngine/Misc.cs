@@ -105,9 +105,10 @@ namespace UnityEngine
 	}
 
 	// Nothing happens off Android.
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
+		public void Dispose() { }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
 	}

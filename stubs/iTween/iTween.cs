@@ -29,6 +29,12 @@ public class iTween : MonoBehaviour
 		t.time = Convert.ToSingle(args["time"]);
 	}
 
+	// Stops every tween on target.
+	public static void Stop(GameObject target)
+	{
+		foreach (iTween t in target.GetComponents<iTween>()) { t.enabled = false; Destroy(t); }
+	}
+
 	void Update()
 	{
 		elapsed += Time.deltaTime;
