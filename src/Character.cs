@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -51,7 +52,7 @@ public class Character : MonoBehaviour
 			if (drop.AttributeMap["quantity"] != null)
 				basicItemDict.Add(drop.Key, new Dictionary<string, string> { { "prob", drop.GetAttributeValue("prob") }, { "quantity", drop.GetAttributeValue("quantity") } });
 			else
-				itemList.Add(drop.Key, float.Parse(drop.GetAttributeValue("prob")));
+				itemList.Add(drop.Key, float.Parse(drop.GetAttributeValue("prob"), CultureInfo.InvariantCulture));
 		}
 	}
 

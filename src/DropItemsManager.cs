@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Drop itemsf management.
@@ -91,7 +92,7 @@ public class DropItemsManager : MonoBehaviour {
 		
 		LevelDefinition bonusLevelDef = Manager.LevelConfig.GetLevel(LevelManager.CurrentLevel);
 		if (bonusLevelDef.LevelSetting.ContainsKey("bonusRate")) {
-			bonusRate = float.Parse(bonusLevelDef.LevelSetting["bonusRate"]);
+			bonusRate = float.Parse(bonusLevelDef.LevelSetting["bonusRate"], CultureInfo.InvariantCulture);
 		}			
 		
         if (hero == null) {
@@ -114,10 +115,10 @@ public class DropItemsManager : MonoBehaviour {
 		// 判斷是否為 Replay
 		Definition defGameConfig = Manager.GameConfig.GetDefinitionByInternalKey("game");
 		if (Manager.UserProfileManager.GetSelectedProfile().IsReplay()) {
-			coinsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["coinsLimitReplayFactor"]);
-			gemsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["gemsLimitReplayFactor"]);
-			mpLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["mpLimitReplayFactor"]);
-			itemsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["itemsLimitReplayFactor"]);
+			coinsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["coinsLimitReplayFactor"], CultureInfo.InvariantCulture);
+			gemsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["gemsLimitReplayFactor"], CultureInfo.InvariantCulture);
+			mpLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["mpLimitReplayFactor"], CultureInfo.InvariantCulture);
+			itemsLimitReplayFactor = float.Parse((string)defGameConfig.AttributeMap["itemsLimitReplayFactor"], CultureInfo.InvariantCulture);
 		}
 		
 		dropLimit.Add("Coins", (int)(int.Parse(levelDef.LevelSetting[KEY_COINS_LIMIT]) * coinsLimitReplayFactor));
@@ -406,7 +407,7 @@ public class DropItemsManager : MonoBehaviour {
 		
 		if (deadChar.BasicItemDict != null) {
 		foreach(KeyValuePair<string, Dictionary<string, string>> basicItem in deadChar.BasicItemDict){
-			if (float.Parse(basicItem.Value[KEY_ITEM_PROB]) >= 1){
+			if (float.Parse(basicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture) >= 1){
 				forceDropItemList.Add(basicItem.Key);
 			}
 		}
@@ -441,12 +442,12 @@ public class DropItemsManager : MonoBehaviour {
 			}
 		
 		foreach(KeyValuePair<string, Dictionary<string, string>> dropBasicItem in deadCharacter.BasicItemDict){
-			float ceiling = bottom + float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB]);
+			float ceiling = bottom + float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
 			if (diceRoll < ceiling) {
 				return dropBasicItem.Key;
 			}
 			else {
-				bottom += float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB]);
+				bottom += float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
 			}
 		}
 		

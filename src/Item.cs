@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 public delegate void ItemPickHandler(Item sender);
@@ -40,7 +41,7 @@ public class Item : MonoBehaviour
 		set
 		{
 			itemDef = value;
-			affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
+			affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 		}
 	}
 

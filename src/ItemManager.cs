@@ -125,21 +125,22 @@ public class ItemManager : MonoBehaviour {
 
 	public void ItemEventListener(GameEventType eventType, System.Object sender, Hashtable args) {
 		
-		try {
 			List<Item> targetList = null;
 			
 			if (activitedItemDict.TryGetValue(eventType, out targetList))
 			{
+				// A failing item is skipped alone; the others still act on the event.
 				foreach (Item item in targetList)
 				{
+					try {
 					item.TriggerEffect(eventType, args);
+					}
+					catch (System.Exception e)
+					{
+						UnityEngine.Debug.Log("** EXCEPTION " + e.Message +", eventType : "+eventType);
+					}
 				}
 			}
-		}
-		catch (System.Exception e)
-		{
-            UnityEngine.Debug.Log("** EXCEPTION " + e.Message +", eventType : "+eventType);
-        }
 	}
 	
 	public bool UseSlotItem(string key){

@@ -28,6 +28,8 @@ public class PopupManager : MonoBehaviour {
 	PopupRoot popupMono;
 
 	bool isPopping;
+	// The popup whose show holds isPopping; only its own hide may release the lock early.
+	PopupController poppingPopup;
 	public bool IsShowing {
 		get { return (popupListSequence.Count > 0); }
 	}
@@ -165,6 +167,7 @@ public class PopupManager : MonoBehaviour {
 
 			isPopping = true;
 			PopupController newPop = (PopupController) Instantiate(popupPrefabs[type]);
+			poppingPopup = newPop;
 			newPop.transform.parent = popupRoot.transform;
 			newPop.transform.localScale = Vector3.one;
 			
@@ -200,6 +203,7 @@ public class PopupManager : MonoBehaviour {
 			isPopping = true;
 
 			PopupController newPop = (PopupController) Instantiate(popupPrefabs[(int)pType]);
+			poppingPopup = newPop;
 			newPop.transform.parent = popupRoot.transform;
 			newPop.transform.localScale = Vector3.one;
 			
@@ -323,7 +327,9 @@ public class PopupManager : MonoBehaviour {
 	}
 
 	public void OnPopupHideFinished(PopupController sender){
-		isPopping = false;
+		if (sender == poppingPopup) {
+			isPopping = false;
+		}
 		sender.FinishHide();
 		Debug.Log("Finished Hide Popup");
 	}

@@ -204,7 +204,14 @@ public class CoreTests
 		Assert.False(pm.IsShowing);
 		Assert.Equal(0, pm.NumOfPopupOnTop());
 		Assert.Null(pm.ShowPopup(answers.Add, Def("1")));
-		Assert.Equal(900, pm.ShowPopup(answers.Add, Def("9")).showTicket);
+		PopupController e = pm.ShowPopup(answers.Add, Def("9"));
+		Assert.Equal(900, e.showTicket);
+		EngineHost.RunSeconds(1f);
+		// A popup that hides at once while another one's show runs leaves the lock to that show.
+		GameHost.Set(e, "animationObject", null);
+		Assert.Equal(901, pm.ShowPopup(answers.Add, Def("9")).showTicket);
+		pm.HidePopup(900);
+		Assert.Null(pm.ShowPopup(answers.Add, Def("9")));
 		GameHost.LoadScene("Title");
 		Assert.Null(pm.ShowPopup(PopupType.DungeonUnlock, null, null, Def("9")));
 		GameHost.ThrowCaught();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -438,8 +439,11 @@ public class InGameTests
 		Assert.Equal(2, P.Gems);
 		Assert.Equal(1, P.InGameItemQty["CI06_SuperArmorPotion"]);
 
-		// Replay of level 1: coins 25, gems 0, mana 22, limited items 0; nothing is forced.
+		// Replay of level 1: coins 25, gems 0, mana 22, limited items 0; nothing is forced. The
+		// device writes numbers with a decimal comma; the data's "0.5" still halves.
 		P.LevelProgress[1] = 2;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Open(GamePlayMode.PVE);
 		d = C<DropItemsManager>();
 		d.AutoCollect = true;
@@ -453,6 +457,7 @@ public class InGameTests
 		Assert.Equal(0, d.CollectedGems);
 		Assert.Equal(20, mp.CurrentMPLevel);
 		Assert.DoesNotContain("CI06_SuperArmorPotion", d.PickedList);
+		CultureInfo.CurrentCulture = culture;
 	}
 
 	[Fact]
