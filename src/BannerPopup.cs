@@ -68,9 +68,9 @@ public class BannerPopup : PopupController
 		if( closeButton != null && pDef.AttributeMap["CloseButtonVisible"] != null )
 		{
 			// bool.Parse accepts only "True" or "False" in any case and throws on anything else.
-			bool closePressed = bool.Parse( (string)pDef.AttributeMap["CloseButtonVisible"] );
-			closeButton.target.enabled = closePressed;
-			closeButton.gameObject.SetActive(closePressed);			
+			bool closeVisible = bool.Parse( (string)pDef.AttributeMap["CloseButtonVisible"] );
+			closeButton.target.enabled = closeVisible;
+			closeButton.gameObject.SetActive(closeVisible);			
 		}
 		
 		isReady = true;		

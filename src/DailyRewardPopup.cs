@@ -63,10 +63,6 @@ public class DailyRewardPopup : PopupController
 	
 	#endregion
 	
-	public DailyRewardPopup()
-	{
-	}
-	
 	public override PopupType GetPopupType()
 	{
 		return popupType;
@@ -149,7 +145,7 @@ public class DailyRewardPopup : PopupController
 			cardTransform.localPosition = cardPos;
 				
 			// Only the card whose day equals AwardGift is marked as the reward being granted.
-			bool isAward = (Manager.DailyRewardManager.AwardGift == i) ? true : false;
+			bool isAward = Manager.DailyRewardManager.AwardGift == i;
 				
 			// i를 DailyReward InternalKey로 일자별 정보를 가져온다.
 			Definition drDef = Manager.GiftConfig.GetDefinitionByInternalKey(i.ToString());

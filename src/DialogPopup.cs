@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 
 using UnityEngine;
@@ -53,11 +52,6 @@ public class DialogPopup : PopupController
 	// Ingame Manager가 필요함.
 	public TutorialManager manager;
 	#endregion
-	
-	public DialogPopup()
-	{
-	}
-	
 	
 	public override PopupType GetPopupType()
 	{
@@ -134,7 +128,7 @@ public class DialogPopup : PopupController
 		
 		// "tutorialType" must be an integer string; int.Parse throws on anything else or on a
 		// missing attribute.
-		tType = (TutorialType)((int)Enum.ToObject(typeof(TutorialType), int.Parse((string)def.AttributeMap["tutorialType"])));
+		tType = (TutorialType)int.Parse((string)def.AttributeMap["tutorialType"]);
 		
 		tutorialList = config.GetTutorialListBySection(tType, (string)def.AttributeMap["Section"]);
 		

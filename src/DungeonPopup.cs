@@ -12,7 +12,7 @@ public class DungeonPopup : PopupController
 	#region Input Properties
 	
 	private const string KEY_BUY_UNIT = "buyUnit";
-	private const string KEY_UPGRADE_PRICE = "unlockPrice";
+	private const string KEY_UNLOCK_PRICE = "unlockPrice";
 	
 	#endregion
 	
@@ -65,10 +65,6 @@ public class DungeonPopup : PopupController
 	private bool comingSoon = false;
 	#endregion
 	
-	public DungeonPopup()
-	{
-	}
-	
 	public override PopupType GetPopupType()
 	{
 		return PopupType.Dungeon;
@@ -82,7 +78,7 @@ public class DungeonPopup : PopupController
 
 		def = pDef;
 		responseHandler = pHandler;
-		Localization myi = Localization.instance;
+		Localization localization = Localization.instance;
 		
 		if (def.AttributeMap["ComingSoon"] != null)
 		{
@@ -99,7 +95,7 @@ public class DungeonPopup : PopupController
 		if (!Manager.UserProfileManager.GetSelectedProfile().IsDungeonUnlocked(pDef.Id))
 		{
 			
-			unlockPrice = int.Parse(def.GetAttributeValue(KEY_UPGRADE_PRICE));
+			unlockPrice = int.Parse(def.GetAttributeValue(KEY_UNLOCK_PRICE));
 			
 			if ( buyUnit == BuyUnit.Coins )
 			{
@@ -125,7 +121,7 @@ public class DungeonPopup : PopupController
 		{
 			buyButton.enabled = false;
 			// Builds the key from the currency name, e.g. "txt_Coins" or "txt_Gems".
-			messageLabel.text = string.Format(myi.Get("txt_DungeonNotEnoughCoins"), myi.Get("txt_" + Enum.GetName(typeof(BuyUnit), buyUnit)));
+			messageLabel.text = string.Format(localization.Get("txt_DungeonNotEnoughCoins"), localization.Get("txt_" + Enum.GetName(typeof(BuyUnit), buyUnit)));
 		}
 		else
 		{
@@ -140,16 +136,16 @@ public class DungeonPopup : PopupController
 				}
 				else
 				{
-					messageLabel.text = myi.Get("txt_DungeonUnlocked1");
+					messageLabel.text = localization.Get("txt_DungeonUnlocked1");
 				}
-				buyButtonLabel.text = myi.Get("txt_OK");
+				buyButtonLabel.text = localization.Get("txt_OK");
 				priceLabel.enabled = false;
 				unitIcon.enabled = false;
 			}
 			else
 			{
 				priceLabel.text = unlockPrice.ToString();
-				messageLabel.text = myi.Get("txt_DungeonUnlocked2");
+				messageLabel.text = localization.Get("txt_DungeonUnlocked2");
 			}
 		}
 		
@@ -250,9 +246,9 @@ public class DungeonPopup : PopupController
 		
 		// A negative result from Purchase is followed by a purchase of the negated price for the
 		// same currency.
-		int purchseRes = Manager.UpgradeManager.Purchase(buyUnit, unlockPrice);
+		int purchaseResult = Manager.UpgradeManager.Purchase(buyUnit, unlockPrice);
 		
-		if(purchseRes < 0)
+		if(purchaseResult < 0)
 		{
 			Manager.UpgradeManager.Purchase(buyUnit, -unlockPrice);
 			return;

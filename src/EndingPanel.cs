@@ -8,24 +8,24 @@ public class EndingPanel : MonoBehaviour{
     public void Start(){
         Localization localize = Localization.instance;
 
-        string current_hero = Manager.UserProfileManager.GetSelectedHero();
-        Definition armyDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(current_hero);
+        string heroKey = Manager.UserProfileManager.GetSelectedHero();
+        Definition armyDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(heroKey);
         // The name attribute is a localization key, translated before it fills the message's
         // placeholder.
-        string safeUnitName = armyDef.GetAttributeValue("name");
-        endingMessage.text = string.Format(localize.Get("txt_EndMessage"), localize.Get(safeUnitName));
+        string nameKey = armyDef.GetAttributeValue("name");
+        endingMessage.text = string.Format(localize.Get("txt_EndMessage"), localize.Get(nameKey));
 
         // Characters from index 4 on must parse as an integer, so a tail of "02" gives heroNo 1.
         // An out-of-range number hides every picture.
-        int heroNo = System.Int32.Parse(current_hero.Substring(4)) - 1;
+        int heroNo = System.Int32.Parse(heroKey.Substring(4)) - 1;
         for (int i = 0; i < heroSprite.Length; i++){
             if(i==heroNo){
                 Debug.Log("true"+i);
-                heroSprite[heroNo].gameObject.GetComponent<Renderer>().enabled =true;
+                heroSprite[heroNo].GetComponent<Renderer>().enabled =true;
 
             }else{
                 Debug.Log("false"+i);
-                heroSprite[i].gameObject.GetComponent<Renderer>().enabled =false;
+                heroSprite[i].GetComponent<Renderer>().enabled =false;
 
             }
         }

@@ -70,8 +70,8 @@ public class InviteFriendButton : MonoBehaviour
   
   private void FacebookLogin()
   {
-    string[] PERMISSIONS = new string[] { "user_friends", "user_games_activity"};
-    Manager.FacebookWrapper.LoginWithRequestedPermissions(PERMISSIONS);
+    string[] permissions = new string[] { "user_friends", "user_games_activity"};
+    Manager.FacebookWrapper.LoginWithRequestedPermissions(permissions);
   }
   
   private void SwitchButton(ButtonType toButtonType)
@@ -114,8 +114,7 @@ public class InviteFriendButton : MonoBehaviour
       hashtable.Add("PopupIcon", "caution_title");
       
       // The popup definition is looked up by the name "1".
-      int count = (int)1;
-      string popupName = count.ToString ();
+      string popupName = ((int)PopupDefinitionKey.Common).ToString();
       Definition tipPopupDef = new Definition(popupName);
       tipPopupDef.AttributeMap = hashtable;
       Manager.PopupManager.ShowPopup(PressFacebookLoginPopup, tipPopupDef);

@@ -50,8 +50,8 @@ public class LanguageButtonControl : MonoBehaviour
 		selectedLanguage = Localization.instance.languages[langIndex].name;
 		// The title font resource name is itself a localized string, so each language can load its
 		// own font prefab.
-		GameObject font = (GameObject)Resources.Load(Localization.instance.Get("GarfieldTxt_Small",langIndex));
-		titleLabel.font = font.GetComponent<UIFont>();
+		GameObject fontPrefab = (GameObject)Resources.Load(Localization.instance.Get("GarfieldTxt_Small",langIndex));
+		titleLabel.font = fontPrefab.GetComponent<UIFont>();
 		titleLabel.text = Localization.instance.Get("txt_Language",langIndex) + " - [00FFFF]"+Localization.instance.Get("txt_Eng",langIndex);
 	}
 	

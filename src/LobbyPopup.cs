@@ -94,16 +94,15 @@ public class LobbyPopup : PopupController
 		{
 			// Expects "x,y". Any other number of parts leaves the position unchanged, and a
 			// non-numeric part throws.
-			string[] array = pDef.GetAttributeValue("MessagePosition").Split(',');
-			if (array.Length == 2)
+			string[] positionParts = pDef.GetAttributeValue("MessagePosition").Split(',');
+			if (positionParts.Length == 2)
 			{
-				message.transform.localPosition = new Vector3(float.Parse(array[0]), float.Parse(array[1]), -1f);
+				message.transform.localPosition = new Vector3(float.Parse(positionParts[0]), float.Parse(positionParts[1]), -1f);
 			}
 		}
 		if (pDef.AttributeMap["MessageLineWidth"] != null)
 		{
-			int lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-			message.lineWidth = lineWidth;
+			message.lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
 		}
 		if (pDef.AttributeMap["MessagePivot"] != null)
 		{
@@ -165,26 +164,26 @@ public class LobbyPopup : PopupController
 		// decided.
 		if (pDef.AttributeMap["CloseButtonVisible"] != null)
 		{
-			bool flag = bool.Parse((string)pDef.AttributeMap["CloseButtonVisible"]);
-			closeButton.target.enabled = flag;
-			closeButton.gameObject.SetActive(flag);
+			bool closeButtonVisible = bool.Parse((string)pDef.AttributeMap["CloseButtonVisible"]);
+			closeButton.target.enabled = closeButtonVisible;
+			closeButton.gameObject.SetActive(closeButtonVisible);
 		}
 		if (pDef.AttributeMap["CancelButtonVisible"] != null)
 		{
-			bool flag2 = bool.Parse((string)pDef.AttributeMap["CancelButtonVisible"]);
-			cancelButton.target.enabled = flag2;
-			cancelButton.gameObject.SetActive(flag2);
-			if (!flag2)
+			bool cancelButtonVisible = bool.Parse((string)pDef.AttributeMap["CancelButtonVisible"]);
+			cancelButton.target.enabled = cancelButtonVisible;
+			cancelButton.gameObject.SetActive(cancelButtonVisible);
+			if (!cancelButtonVisible)
 			{
 				cancelButtonLabel.text = " ";
 			}
 		}
 		if (pDef.AttributeMap["OKButtonVisible"] != null)
 		{
-			bool flag3 = bool.Parse((string)pDef.AttributeMap["OKButtonVisible"]);
-			okButton.target.enabled = flag3;
-			okButton.gameObject.SetActive(flag3);
-			if (!flag3)
+			bool okButtonVisible = bool.Parse((string)pDef.AttributeMap["OKButtonVisible"]);
+			okButton.target.enabled = okButtonVisible;
+			okButton.gameObject.SetActive(okButtonVisible);
+			if (!okButtonVisible)
 			{
 				okButtonLabel.text = " ";
 			}

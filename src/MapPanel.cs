@@ -128,18 +128,18 @@ public class MapPanel : MonoBehaviour
 		// locked, i unlocked), and black otherwise.
 		for (int i = 0; i < mapButtons.Length && i < totalDungeons; i++)
 		{
-			GameObject obj = mapButtons [i];
-			if (obj != null)
+			GameObject mapButton = mapButtons [i];
+			if (mapButton != null)
 			{
 				if (userProfile.IsDungeonUnlocked(i+1))
 				{
-					UIImageButton button = obj.GetComponent<UIImageButton>();
+					UIImageButton button = mapButton.GetComponent<UIImageButton>();
 					button.target.color = Color.white;
-					obj.SetActive(true);
+					mapButton.SetActive(true);
 				}
 				else
 				{
-					UIImageButton button = obj.GetComponent<UIImageButton>();
+					UIImageButton button = mapButton.GetComponent<UIImageButton>();
 					if(userProfile.IsDungeonUnlocked(i))
 					{
 						button.target.color = Color.grey;
@@ -148,7 +148,7 @@ public class MapPanel : MonoBehaviour
 					{
 						button.target.color = Color.black;
 					}
-					obj.SetActive(true);
+					mapButton.SetActive(true);
 				}
 			}
 		}
@@ -210,11 +210,11 @@ public class MapPanel : MonoBehaviour
 			rewards.ClickHandler += this.HandleRewardButtonClick;
 		}
 
-		foreach (GameObject obj in mapButtons)
+		foreach (GameObject mapButton in mapButtons)
 		{
-			if (obj != null)
+			if (mapButton != null)
 			{
-				UIButtonEventDispatcher button = obj.GetComponent<UIButtonEventDispatcher>();
+				UIButtonEventDispatcher button = mapButton.GetComponent<UIButtonEventDispatcher>();
 				if(button != null)
 				{
 					button.ClickHandler += HandleMapButtonClick;
@@ -253,11 +253,11 @@ public class MapPanel : MonoBehaviour
 			}
 		}
 
-		foreach (GameObject obj in mapButtons)
+		foreach (GameObject mapButton in mapButtons)
 		{
-			if(obj != null)
+			if(mapButton != null)
 			{
-				UIButtonEventDispatcher button = obj.GetComponent<UIButtonEventDispatcher>();
+				UIButtonEventDispatcher button = mapButton.GetComponent<UIButtonEventDispatcher>();
 				if(button != null)
 				{
 					button.ClickHandler -= HandleMapButtonClick;
@@ -425,7 +425,7 @@ public class MapPanel : MonoBehaviour
 			attMap.Add ("Title", loc.Get("txt_Unlock"));
 			attMap.Add ("OKButtonPosition", "318,5");
 
-			Definition msgDef = new Definition(9.ToString());
+			Definition msgDef = new Definition(((int)PopupType.DungeonUnlock).ToString());
 			msgDef.AttributeMap = attMap;
 
 			Manager.PopupManager.ShowPopup(ConfirmUnlockDungeon, msgDef);
@@ -554,7 +554,7 @@ public class MapPanel : MonoBehaviour
 				attMap.Add ("CloseButtonVisible", "false");
 				attMap.Add ("PopupIcon", "icon_caution");
 
-				Definition msgDef = new Definition(1.ToString());
+				Definition msgDef = new Definition(((int)PopupType.ConfirmDialog).ToString());
 				msgDef.AttributeMap = attMap;
 				
 				Manager.PopupManager.ShowPopup(PressRatingPopup, msgDef);
@@ -666,7 +666,7 @@ public class MapPanel : MonoBehaviour
 		attMap.Add ("CancelButtonVisible", "false");
 		attMap.Add ("CloseButtonVisible", "true");
 		
-		Definition msgDef = new Definition(18.ToString());
+		Definition msgDef = new Definition(((int)PopupType.SpecialPackage).ToString());
 		msgDef.AttributeMap = attMap;
 
 		Manager.PopupManager.ShowPopup(OnPressSpecialPackagePopup, msgDef);
@@ -699,10 +699,10 @@ public class MapPanel : MonoBehaviour
 				attMap.Add ("Message", loc.Get("txt_NoInternetAccessError"));
 				attMap.Add ("OKButtonLabel", loc.Get ("txt_OK"));
 
-				Definition msgDef = new Definition(1.ToString());
+				Definition msgDef = new Definition(((int)PopupType.MessageBox).ToString());
 				msgDef.AttributeMap = attMap;
 				
-				Manager.PopupManager.ShowPopup((PopupController.PopupHandler)null, msgDef);
+				Manager.PopupManager.ShowPopup(null, msgDef);
 			}
 			break;
 		case PopupResponse.Cancel:

@@ -147,16 +147,14 @@ public class MessagePopup : PopupController {
 
 			if(pDef.AttributeMap["MessageLineWidth"] != null)
 			{
-				int lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-
-				message.lineWidth = lineWidth;
+				message.lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
 			}
 			if (pDef.AttributeMap["MessagePivot"] != null)
 			{
 				// The pivot name is matched ignoring case. Enum.Parse throws on a name that
 				// UIWidget.Pivot does not define.
-				UIWidget.Pivot m_pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
-				message.pivot = m_pivot;
+				UIWidget.Pivot pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
+				message.pivot = pivot;
 			}
 		}
 

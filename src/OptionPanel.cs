@@ -233,17 +233,16 @@ public class OptionPanel : MonoBehaviour {
     // change CurrentLanguage directly while it is open.
     orgLanguage = Manager.UserProfileManager.CurrentLanguage;
 
-    Hashtable hashtable = new Hashtable ();
-    hashtable.Add("Title", Localization.instance.Get("txt_Language") + " - [00FFFF]" + Localization.instance.Get("txt_Eng"));
-    hashtable.Add("OKButtonLabel", Localization.instance.Get("txt_OK"));
-    hashtable.Add("CancelButtonLabel", Localization.instance.Get("txt_Cancel"));
-    hashtable.Add("CloseButtonVisible", "False");
+    Hashtable popupAttrs = new Hashtable ();
+    popupAttrs.Add("Title", Localization.instance.Get("txt_Language") + " - [00FFFF]" + Localization.instance.Get("txt_Eng"));
+    popupAttrs.Add("OKButtonLabel", Localization.instance.Get("txt_OK"));
+    popupAttrs.Add("CancelButtonLabel", Localization.instance.Get("txt_Cancel"));
+    popupAttrs.Add("CloseButtonVisible", "False");
     
     // The popup definition is looked up by the name "14".
-    int count = (int)14;
-    string popupName = count.ToString ();
+    string popupName = ((int)PopupType.Language).ToString();
     Definition popupDef = new Definition (popupName);
-    popupDef.AttributeMap = hashtable;
+    popupDef.AttributeMap = popupAttrs;
     Manager.PopupManager.ShowPopup (LanguageResponse, popupDef);
   }
 

@@ -30,7 +30,7 @@ public class ShopPackage : MonoBehaviour {
 		purchaseBtn.ReleaseHandler += onClickPurchase;
 		
 		// The unitType attribute must name a BuyUnit member, or Enum.Parse throws.
-		unitType = (BuyUnit)(int) System.Enum.Parse(typeof(BuyUnit), packageDef.GetAttributeValue("unitType"));
+		unitType = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), packageDef.GetAttributeValue("unitType"));
 
 		if (unitType == BuyUnit.Cookies)
 		{
@@ -98,7 +98,7 @@ public class ShopPackage : MonoBehaviour {
 			popupAttributes.Add("Message", loc.Get("txt_NoInternetAccessError"));
 			popupAttributes.Add("OKButtonLabel", loc.Get("txt_OK"));
 			
-			string id = (1).ToString();
+			string id = ((int)PopupType.MessageBox).ToString();
 			Definition customDef = new Definition(id);
 			customDef.AttributeMap = popupAttributes;
 			

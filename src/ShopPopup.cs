@@ -68,10 +68,10 @@ public class ShopPopup : PopupController {
 
             // Midpoint of the two buttons' x positions, e.g. -100 and 100 give 0, so a lone
             // free-coins button ends up centred.
-            var newLocalPos =( otherOfferPrefab.transform.localPosition.x + freeCoinsPrefab.transform.localPosition.x ) /2f;
+            var centredX =( otherOfferPrefab.transform.localPosition.x + freeCoinsPrefab.transform.localPosition.x ) /2f;
 
             if(MunerisController.Instance.HasRewardVideo()) {
-                freeCoinsPrefab.transform.localPosition = new Vector3(newLocalPos, freeCoinsPrefab.transform.localPosition.y, freeCoinsPrefab.transform.localPosition.z);
+                freeCoinsPrefab.transform.localPosition = new Vector3(centredX, freeCoinsPrefab.transform.localPosition.y, freeCoinsPrefab.transform.localPosition.z);
             }
         }
 

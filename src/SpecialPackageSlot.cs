@@ -35,8 +35,7 @@ public class SpecialPackageSlot : MonoBehaviour {
 
     void UpdateLable()
     {
-        TimeSpan countingDown;
-        countingDown = offTime.Subtract(DateTime.Now.ToUniversalTime());
+        TimeSpan countingDown = offTime.Subtract(DateTime.Now.ToUniversalTime());
 
         // Above 24 hours whole days are shown, so 30 hours reads "1 Days"; below that it shows
         // hours:minutes:seconds with no zero padding.

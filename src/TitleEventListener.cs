@@ -124,7 +124,7 @@ public class TitleEventListener : MonoBehaviour {
             data.Add (MunerisController.KEY_BANNER_IMG_URL, advBanner [MunerisController.KEY_BANNER_IMG_URL]);
             data.Add ("OKButtonVisible", true);
 
-            int key = 15;
+            int key = (int)PopupType.Banner;
             Definition def = new Definition (key.ToString ());
             def.AttributeMap = data;
 
@@ -141,7 +141,7 @@ public class TitleEventListener : MonoBehaviour {
             data.Add ("OKButtonLabel", localMgr.Get("txt_OK"));
 
             // Offline case: a plain alert with no response handler.
-            int key = 1;
+            int key = (int)PopupType.MessageBox;
             Definition def = new Definition (key.ToString ());
             def.AttributeMap = data;
 
@@ -165,8 +165,8 @@ public class TitleEventListener : MonoBehaviour {
         }
     }
 
-    private IEnumerator WaitAndPlay(float num) {
-        yield return new WaitForSeconds(num);
+    private IEnumerator WaitAndPlay(float delay) {
+        yield return new WaitForSeconds(delay);
         Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.UserProfile);
     }
 
@@ -191,7 +191,7 @@ public class TitleEventListener : MonoBehaviour {
                     data.Add("CancelButtonLabel", localMgr.Get("txt_Cancel"));
                     data.Add("CloseButtonVisible", "false");
 
-                    int key = 1;
+                    int key = (int)PopupType.ConfirmDialog;
                     Definition def = new Definition(key.ToString());
                     def.AttributeMap = data;
 

@@ -6,8 +6,7 @@ public class TransferButton : MonoBehaviour {
 	
 	public virtual void OnClick()
 	{
-		PopupManager popupMgr = Manager.PopupManager;
-		popupMgr.ShowPopup(PopupType.Transfer, OnShopPopupClose, null, null);
+		Manager.PopupManager.ShowPopup(PopupType.Transfer, OnShopPopupClose, null, null);
 	}
 	
 	/// <summary>

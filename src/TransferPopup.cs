@@ -66,7 +66,7 @@ public class TransferPopup : PopupController {
     private Configuration config;
 
     private bool moreGemsPressed;
-    private int transferCookiesNum = 1;
+    private int transferGemsNum = 1;
     private int transferRate = 100;
 
     public override PopupType GetPopupType() {
@@ -200,21 +200,21 @@ public class TransferPopup : PopupController {
     }
 
     private void TransferPressed () {
-        // transferCookiesNum keeps the last chosen amount, so RefreshTransferInfo shows whichever
+        // transferGemsNum keeps the last chosen amount, so RefreshTransferInfo shows whichever
         // of 1 or 10 was pressed last.
-        transferCookiesNum = 1;
+        transferGemsNum = 1;
         TransferToCookies();
     }
 
     private void TransferToCookies() {
         // The gem check is done here and not through the button colour. A greyed button still
         // reaches this method and is stopped here.
-        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= transferCookiesNum && transferCookiesNum != 0) {
-            Manager.MunerisWrapper.TransferGemToCookie (transferCookiesNum);
-            transferGemEffect.text = "- " + transferCookiesNum.ToString ();
+        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= transferGemsNum && transferGemsNum != 0) {
+            Manager.MunerisWrapper.TransferGemToCookie (transferGemsNum);
+            transferGemEffect.text = "- " + transferGemsNum.ToString ();
             // The amount shown is computed locally. 10 gems at a rate of 100 shows "+ 1000",
             // whatever TransferGemToCookie actually grants.
-            transferCookieEffect.text = "+ " + (transferCookiesNum * transferRate).ToString ();
+            transferCookieEffect.text = "+ " + (transferGemsNum * transferRate).ToString ();
             transferGemEffect.enabled = true;
             transferCookieEffect.enabled = true;
 
@@ -246,19 +246,19 @@ public class TransferPopup : PopupController {
     }
 
     private void TransferX10Pressed () {
-        transferCookiesNum = 10;
+        transferGemsNum = 10;
         TransferToCookies();
     }
     
     private void RefreshTransferInfo () {
-        transferGem.text = "x " + transferCookiesNum;
-        transferCookie.text = "x " + transferCookiesNum*transferRate;
+        transferGem.text = "x " + transferGemsNum;
+        transferCookie.text = "x " + transferGemsNum*transferRate;
         currentCookie.text = Manager.UserProfileManager.GetSelectedProfile().Coins.ToString ();
         currentGems.text = Manager.UserProfileManager.GetSelectedProfile().Gems.ToString ();
 
         // Grey only marks the button as unusable and does not block it. The 1-gem and 10-gem
         // limits match the two transfer sizes.
-        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= 1 && transferCookiesNum != 0) {
+        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= 1 && transferGemsNum != 0) {
             okButton.target.color = Color.white;
             okButtonLabel.color = okButton.target.color;
             okBtnGem.color = okButton.target.color;
@@ -268,7 +268,7 @@ public class TransferPopup : PopupController {
             okBtnGem.color = okButton.target.color;
         }
      
-        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= 10 && transferCookiesNum != 0) {
+        if (Manager.UserProfileManager.GetSelectedProfile().Gems >= 10 && transferGemsNum != 0) {
             x10Button.target.color = Color.white;
             x10ButtonLabel.color = x10Button.target.color;
             x10Btngem.color = x10Button.target.color;

@@ -139,9 +139,9 @@ public class UserProfilePanel : MonoBehaviour {
 		if(resetButtonEvent != null) resetButtonEvent.ClickHandler += HandleResetButtonClick;
 	}
 	
-	public bool SetupUserProfile(int summonIndex)
+	public bool SetupUserProfile(int heroIndex)
 	{		
-		string heroKey = ConvertIndexToHeroName(summonIndex);
+		string heroKey = ConvertIndexToHeroName(heroIndex);
 		// The selection is stored before GetSelectedProfile, so the profile read is this hero's.
 		userProfileMgr.SetSelectedHero(heroKey);
 		
@@ -161,7 +161,7 @@ public class UserProfilePanel : MonoBehaviour {
 			{
 				// A stat is the number of lit pips out of three. Values above 3 light all three,
 				// and 0 or less lights none.
-				statusSprites[i][j].enabled = (j < stats[i])? true : false;
+				statusSprites[i][j].enabled = j < stats[i];
 			}
 		}
 		
@@ -250,7 +250,7 @@ public class UserProfilePanel : MonoBehaviour {
 		popupAttributes.Add("CloseButtonVisible", "False");
 		popupAttributes.Add("PopupIcon", "caution_title");
 		
-		string id = (1).ToString();
+		string id = ((int)PopupType.ConfirmDialog).ToString();
 		Definition customDef = new Definition(id);
 		customDef.AttributeMap = popupAttributes;
 		
