@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 
 /// <summary>
-/// Drop itemsf management.
+/// Drop items management.
 /// </summary>
 public class DropItemsManager : MonoBehaviour {
 	private const string RESOURCE_ITEM_DIR = "Prefabs/Item/";	
@@ -100,9 +100,7 @@ public class DropItemsManager : MonoBehaviour {
             hero = unitManager.SummonedHero;
         }
 
-        int currentLevel = LevelManager.CurrentLevel;
-
-        levelDef = levelConfig.GetLevel(currentLevel);
+        levelDef = levelConfig.GetLevel(LevelManager.CurrentLevel);
 		// 初始化掉落物數量限制
 		
 		dropLimit = new Dictionary<string, int>();
@@ -170,7 +168,7 @@ public class DropItemsManager : MonoBehaviour {
 			// A basic drop is rejected when its quantity would push the running count past the
 			// level limit; then the roll falls back to a limited item.
 			if (dropItemKey != null 
-				&& dropLimit[dropItemKey] < dropCounter[dropItemKey] + int.Parse((string)deadCharacter.BasicItemDict[dropItemKey][KEY_ITEM_QTY])){
+				&& dropLimit[dropItemKey] < dropCounter[dropItemKey] + int.Parse(deadCharacter.BasicItemDict[dropItemKey][KEY_ITEM_QTY])){
 				dropItemKey = null;
 			}
 			// Limited items are only tried while the shared item counter is under its cap, which
@@ -217,7 +215,7 @@ public class DropItemsManager : MonoBehaviour {
 			// coinValue is computed but not used afterwards, so coin drops do not depend on it.
 			if(dropItemKey == "Coins")
 			{
-				int coinValue = int.Parse((string)deadChar.BasicItemDict[dropItemKey][KEY_ITEM_QTY]);
+				int coinValue = int.Parse(deadChar.BasicItemDict[dropItemKey][KEY_ITEM_QTY]);
 				coinValue = Mathf.Min(Mathf.CeilToInt(coinValue / 200), 2) + 1;				
 			}
 			
@@ -225,7 +223,7 @@ public class DropItemsManager : MonoBehaviour {
 			if (isBasicItem) {
 				// A basic drop spawns its whole quantity as separate pickups worth 1 each; for
 				// example, quantity 5 spawns five objects.
-				dropItemCount = int.Parse((string)deadChar.BasicItemDict[itemDef.Key][KEY_ITEM_QTY]);
+				dropItemCount = int.Parse(deadChar.BasicItemDict[itemDef.Key][KEY_ITEM_QTY]);
 				// 將基本掉落物設為 1，Clone 時可單次生成多個
 				itemDef.AttributeMap["affectedValue"] = 1.ToString();
 				// Forced drops bypass the counters, so they do not eat into the per-level limits.
@@ -339,7 +337,7 @@ public class DropItemsManager : MonoBehaviour {
 				
 				if (itemDef.AttributeMap.ContainsKey("hidden") 
 					&& ((string)itemDef.AttributeMap["hidden"]) != "0"){
-					resourcePath = "Prefabs/Item/" + "Present";
+					resourcePath = RESOURCE_ITEM_DIR + "Present";
 				} else {
 					if (itemDef.AttributeMap.ContainsKey("resourceName")){ // 掉落戰場的道具只看 resourceName
 						resourcePath = RESOURCE_ITEM_DIR + itemDef.AttributeMap["resourceName"];
@@ -442,12 +440,12 @@ public class DropItemsManager : MonoBehaviour {
 			}
 		
 		foreach(KeyValuePair<string, Dictionary<string, string>> dropBasicItem in deadCharacter.BasicItemDict){
-			float ceiling = bottom + float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
+			float ceiling = bottom + float.Parse(dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
 			if (diceRoll < ceiling) {
 				return dropBasicItem.Key;
 			}
 			else {
-				bottom += float.Parse((string)dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
+				bottom += float.Parse(dropBasicItem.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
 			}
 		}
 		
@@ -524,18 +522,16 @@ public class DropItemsManager : MonoBehaviour {
 	
 	public string GetPickedItemIcons(bool addGems)
 	{
-		string args = string.Empty;
+		string icons = string.Empty;
 		
 		for (int ii = 0; ii < pickedList.Count; ii++){
 
-			Definition itemDef = null;
-			
-			itemDef = itemConfig.GetDefinitionByInternalKey(pickedList[ii]);
+			Definition itemDef = itemConfig.GetDefinitionByInternalKey(pickedList[ii]);
 			
 			if (itemDef.AttributeMap["icon"] != null) {
-				args += itemDef.GetAttributeValue("icon");
+				icons += itemDef.GetAttributeValue("icon");
 				if (ii < pickedList.Count - 1){	// 加入逗點做為切換訊號
-					args += ",";
+					icons += ",";
 				}
 			}
 			
@@ -543,19 +539,19 @@ public class DropItemsManager : MonoBehaviour {
 		
 		// Adds a comma between the item icons and the gem icons only when both lists are present.
 		if (pickedList.Count > 0 && collectedGems > 0 && addGems){
-			args += ",";
+			icons += ",";
 		}
 		
 		if (addGems){
 			// Each collected gem adds its own icon, so 3 gems give three entries.
 			for(int ii=0; ii<collectedGems; ii++){
-				args += "cookie_big";
+				icons += "cookie_big";
 				if (ii < collectedGems - 1){	// 加入逗點做為切換訊號
-					args += ",";
+					icons += ",";
 				}
 			}
 		}
-		Debug.Log("GetPickedItemIcons - " + args);
-		return args;
+		Debug.Log("GetPickedItemIcons - " + icons);
+		return icons;
 	}	
 }

@@ -97,9 +97,9 @@ public class EnvManager : MonoBehaviour {
 			    GameObject stageBG = (GameObject)Instantiate(Resources.Load(resouceName, typeof(GameObject)));
 			
 			    stageBG.transform.parent = bgParent.transform;
-			    Vector3 ss = stageBG.transform.localPosition;
-			    ss.z = 0;
-			    stageBG.transform.localPosition = ss;
+			    Vector3 bgLocalPos = stageBG.transform.localPosition;
+			    bgLocalPos.z = 0;
+			    stageBG.transform.localPosition = bgLocalPos;
 				
 				
 		    }
@@ -107,12 +107,12 @@ public class EnvManager : MonoBehaviour {
 		    //if pvp, put the parent to the other side
 		    if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP && !Manager.PhotonNetworkManager.IsHost())
 		    {
-			    Vector3 dd = bgParent.transform.position;
-			    dd.x = 28.7f;
-			    bgParent.transform.position = dd;
-			    Vector3 ee = bgParent.transform.localScale;
-			    ee.x = -1f;
-			    bgParent.transform.localScale = ee;
+			    Vector3 parentPos = bgParent.transform.position;
+			    parentPos.x = 28.7f;
+			    bgParent.transform.position = parentPos;
+			    Vector3 parentScale = bgParent.transform.localScale;
+			    parentScale.x = -1f;
+			    bgParent.transform.localScale = parentScale;
 		    }
 		    
 		}

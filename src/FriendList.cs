@@ -100,7 +100,7 @@ public class FriendList : MonoBehaviour
                 }
                 // Adding a key twice throws, so each room name and slot pair must be unique within
                 // a refresh.
-                tempPlayerList.Add(kv.Key + (string)e.Key, item);
+                tempPlayerList.Add(kv.Key + e.Key, item);
               }
             }
           } 
@@ -121,7 +121,7 @@ public class FriendList : MonoBehaviour
                 item.SetupItem(lobby, kv.Value, (string)e.Value, playerPic);
                 item.transform.parent = transform;
                 item.transform.localScale = Vector3.one;
-                tempPlayerList.Add(kv.Key + (string)e.Key, item);
+                tempPlayerList.Add(kv.Key + e.Key, item);
               }
             }
           }

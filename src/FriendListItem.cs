@@ -45,9 +45,8 @@ public class FriendListItem : MonoBehaviour
       this.button.SetupButton(lobby, room.Name);
     }
     
-    string url = picURL;
-    if ((url != null) && (url != string.Empty)) {
-      StartCoroutine(this.LoadTexture(url));
+    if ((picURL != null) && (picURL != string.Empty)) {
+      StartCoroutine(this.LoadTexture(picURL));
     } else {
       this.profilePicture.enabled = false;
     }
@@ -57,9 +56,9 @@ public class FriendListItem : MonoBehaviour
   /// Downloads the picture and gives it its own material copy, so changing the texture does not
   /// affect the shared material used by other items.
   /// </summary>
-  private IEnumerator LoadTexture(string playerPic)
+  private IEnumerator LoadTexture(string url)
   {
-    WWW www = new WWW(playerPic);
+    WWW www = new WWW(url);
     yield return www;
     this.mTex = www.texture;
     if (this.mTex != null) {

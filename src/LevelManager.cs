@@ -22,7 +22,7 @@ public class LevelManager : MonoBehaviour
     protected DropItemsManager dropItemsManager;
     private GameTimer gameTimer;
     
-    private bool trigger;
+    private bool isPaused;
     private float pauseTimeScale = 1.0f;
 
     public bool tutorialMode;
@@ -71,8 +71,7 @@ public class LevelManager : MonoBehaviour
     {
         currentGameMode = Manager.UserProfileManager.GetSelectedProfile().GameMode;
 
-        UserProfileManager uMgr = Manager.UserProfileManager;
-        UserProfile profile = uMgr.GetSelectedProfile();
+        UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
         gameTimer = GameObject.Find("Timer").GetComponent<GameTimer>();
         mpGenerator = GetComponent<MPGenerator>();
         gameCoreFsm = GetComponent<PlayMakerFSM>();
@@ -267,7 +266,7 @@ public class LevelManager : MonoBehaviour
         }
 
         unitManager.GameFinish();
-        mpGenerator.TriggerTimer = trigger;
+        mpGenerator.TriggerTimer = isPaused;
         gameTimer.StopTimer();
 
         if (gameCoreFsm != null)
@@ -335,13 +334,13 @@ public class LevelManager : MonoBehaviour
     #endregion
     public bool isGamePaused()
     {
-        return trigger;
+        return isPaused;
     }
 
     public void PauseInGame()
     {
-        trigger = !trigger;
-        if (trigger)
+        isPaused = !isPaused;
+        if (isPaused)
         {
             pauseTimeScale = Time.timeScale;
             Time.timeScale = 0.0f;
@@ -483,23 +482,23 @@ public class LevelManager : MonoBehaviour
         Localization local = Localization.instance;
 
         Manager.PopupManager.HidePopup(retryPopupTicket);
-        Hashtable properties1 = new Hashtable();
-        properties1.Add("Title", " ");
+        Hashtable popupAttrs = new Hashtable();
+        popupAttrs.Add("Title", " ");
         if (disconnectedPlayer == (int)DisconnectState.Player)
         {
-            properties1.Add("Message", local.Get("txt_PlayerDisconnectInGame"));
+            popupAttrs.Add("Message", local.Get("txt_PlayerDisconnectInGame"));
         }
         else
         {
-            properties1.Add("Message", local.Get("txt_OpponentDisconnectInGame"));
+            popupAttrs.Add("Message", local.Get("txt_OpponentDisconnectInGame"));
         }
-        properties1.Add("OKButtonLabel", local.Get("txt_OK"));
-        properties1.Add("CloseButtonVisible", "False");
-        properties1.Add("CancelButtonVisible", "False");
-        properties1.Add("PopupIcon", "caution_title");
+        popupAttrs.Add("OKButtonLabel", local.Get("txt_OK"));
+        popupAttrs.Add("CloseButtonVisible", "False");
+        popupAttrs.Add("CancelButtonVisible", "False");
+        popupAttrs.Add("PopupIcon", "caution_title");
         var id = ((int)PopupType.MessageBox).ToString();
-        Definition Popupdefinition = new Definition(id);
-        Popupdefinition.AttributeMap = properties1;
-        Manager.PopupManager.ShowPopup(PressQuitMessage, Popupdefinition);
+        Definition popupDefinition = new Definition(id);
+        popupDefinition.AttributeMap = popupAttrs;
+        Manager.PopupManager.ShowPopup(PressQuitMessage, popupDefinition);
     }
 }

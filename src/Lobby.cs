@@ -385,8 +385,8 @@ public class Lobby : MonoBehaviour {
       return;
     }
     Hashtable sendData = evData;
-    if (!evData.Contains(0) ||
-      !evData.Contains(3)) {
+    if (!evData.Contains(ParamKeyLobby.ReturnBool) ||
+      !evData.Contains(ParamKeyLobby.PVPProfile)) {
       Debug.Log("Require ParamKeyLobby not found");
       sendData.Add(ParamKeyLobby.ReturnBool, false);
       Manager.ResponseManager.SendResponsePVPProfile(sendData);
@@ -395,7 +395,7 @@ public class Lobby : MonoBehaviour {
 
     // Key 3 holds the sender's PVPProfile. It is saved as the enemy before our own profile
     // replaces it in the reply.
-    Manager.UserProfileManager.EnemyProfile = (PVPProfile) evData[3];
+    Manager.UserProfileManager.EnemyProfile = (PVPProfile) evData[ParamKeyLobby.PVPProfile];
     readyPage.EnemyInfo.RefreshInfo();
     Manager.NetworkEventManager.HostInLobby = true;
 
@@ -422,12 +422,12 @@ public class Lobby : MonoBehaviour {
     if (!Manager.ResponseManager.CheckCustomResponseCode(CustomResponse.PVPProfile, evData)) {
       return;
     }
-    if (!evData.Contains(0) ||
-      !evData.Contains(3)) {
+    if (!evData.Contains(ParamKeyLobby.ReturnBool) ||
+      !evData.Contains(ParamKeyLobby.PVPProfile)) {
       Debug.Log("Require ParamKeyLobby not found");
       return;
     }
-    if ((bool) evData[0]) {
+    if ((bool) evData[ParamKeyLobby.ReturnBool]) {
       if (Manager.PhotonNetworkManager.IsHost()) {
         Manager.NetworkEventManager.HostInLobby = true;
         startButton.Visible = true;
@@ -435,7 +435,7 @@ public class Lobby : MonoBehaviour {
         startButton.Visible = false;
       }
 
-      Manager.UserProfileManager.EnemyProfile = (PVPProfile) evData[3];
+      Manager.UserProfileManager.EnemyProfile = (PVPProfile) evData[ParamKeyLobby.PVPProfile];
       Manager.Audio.SoundControl.PlaySFX((int)SoundControl.LobbySFX.Ready);
       readyPage.EnemyInfo.RefreshInfo();
     }
@@ -450,7 +450,7 @@ public class Lobby : MonoBehaviour {
     if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.SendStartGame, evData)) {
       return;
     }
-    if (!evData.ContainsKey(0)) {
+    if (!evData.ContainsKey(ParamKeyLobby.ReturnBool)) {
       Debug.Log("ParamKeyLobby.ReturnBool not found");
       sendData.Add(ParamKeyLobby.ReturnBool, false);
       Manager.ResponseManager.SendResponseStartGame(sendData);
@@ -474,13 +474,13 @@ public class Lobby : MonoBehaviour {
       return;
     }
 
-    if (!evData.ContainsKey(0)) {
+    if (!evData.ContainsKey(ParamKeyLobby.ReturnBool)) {
       Debug.Log("ParamKeyLobby.ReturnBool not found");
       return;
     }
 
     // The host starts only once the other side confirms. With a false reply, nothing changes.
-    if ((bool) evData[0]) {
+    if ((bool) evData[ParamKeyLobby.ReturnBool]) {
       Debug.Log("tagtag");
       Manager.NetworkEventManager.StartGameState = StartGameState.Normal;
       Manager.NetworkEventManager.ClientStartState = StartGameState.Normal;
@@ -553,8 +553,8 @@ public class Lobby : MonoBehaviour {
     popupAttrs.Add("OKButtonLabel",
       Localization.instance.Get("txt_Back"));
     popupAttrs.Add("CloseButtonVisible", "false");
-    string name = ((int) PopupName.PromptPopup).ToString();
-    Definition configAttr = new Definition(name);
+    string popupKey = ((int) PopupName.PromptPopup).ToString();
+    Definition configAttr = new Definition(popupKey);
     configAttr.AttributeMap = popupAttrs;
     Manager.PopupManager.ShowPopup(null, configAttr);
   }
@@ -565,8 +565,8 @@ public class Lobby : MonoBehaviour {
     popupAttrs.Add("Title", loc.Get("txt_ConnectionError"));
     popupAttrs.Add("Message", message);
     popupAttrs.Add("OKButtonLabel", loc.Get("txt_OK"));
-    string name = ((int) PopupName.ConfirmPopup).ToString();
-    Definition configAttr = new Definition(name);
+    string popupKey = ((int) PopupName.ConfirmPopup).ToString();
+    Definition configAttr = new Definition(popupKey);
     configAttr.AttributeMap = popupAttrs;
     Manager.PopupManager.ShowPopup(PressNetworkConnectionErrorPoup, configAttr);
   }
@@ -603,8 +603,8 @@ public class Lobby : MonoBehaviour {
     popupAttrs.Add("OKButtonLabel",
       loc.Get("txt_Back"));
     popupAttrs.Add("CloseButtonVisible", "false");
-    string name = ((int) PopupName.PromptPopup).ToString();
-    Definition configAttr = new Definition(name);
+    string popupKey = ((int) PopupName.PromptPopup).ToString();
+    Definition configAttr = new Definition(popupKey);
     configAttr.AttributeMap = popupAttrs;
     Manager.PopupManager.ShowPopup(null, configAttr);
   }
@@ -620,8 +620,8 @@ public class Lobby : MonoBehaviour {
     popupAttrs.Add("OKButtonLabel",
       loc.Get("txt_Back"));
     popupAttrs.Add("CloseButtonVisible", "false");
-    string name = ((int) PopupName.PromptPopup).ToString();
-    Definition configAttr = new Definition(name);
+    string popupKey = ((int) PopupName.PromptPopup).ToString();
+    Definition configAttr = new Definition(popupKey);
     configAttr.AttributeMap = popupAttrs;
     Manager.PopupManager.ShowPopup(PressJoinRoomFailPopup, configAttr);
     Manager.PhotonNetworkManager.Disconnect();

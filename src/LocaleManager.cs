@@ -7,8 +7,7 @@ public class LocaleManager
         using (AndroidJavaClass cls_Locale = new AndroidJavaClass("java.util.Locale"))
         using (AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault"))
         {
-           string localecode =  obj_Locale.Call<string>("getLanguage");
-           return localecode;
+           return obj_Locale.Call<string>("getLanguage");
         }
     }
 }

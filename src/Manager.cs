@@ -90,8 +90,7 @@ public class Manager : MonoBehaviour
         {
             long nowTicks = DateTime.Now.ToUniversalTime().Ticks;
             long installTicks = long.Parse(Manager.InstallTime);
-            TimeSpan installedTimeSpan = new TimeSpan(nowTicks - installTicks);
-            return installedTimeSpan;
+            return new TimeSpan(nowTicks - installTicks);
         }
     }
 
@@ -448,15 +447,15 @@ public class Manager : MonoBehaviour
     {
         if (instance == null)
         {
-            GameObject newManager = GameObject.Find("Manager");
-            if (newManager == null)
+            GameObject managerObject = GameObject.Find("Manager");
+            if (managerObject == null)
             {
-                newManager = (GameObject)Instantiate(Resources.Load("Prefabs/Core/Manager", typeof(GameObject)));
-                instance = newManager.GetComponent<Manager>();
+                managerObject = (GameObject)Instantiate(Resources.Load("Prefabs/Core/Manager", typeof(GameObject)));
+                instance = managerObject.GetComponent<Manager>();
             }
             else
             {
-                instance = newManager.GetComponent<Manager>();
+                instance = managerObject.GetComponent<Manager>();
             }
         }
     }

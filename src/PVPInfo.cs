@@ -64,8 +64,8 @@ public class PVPInfo : MonoBehaviour
         {
             // HeroKey must hold a number starting at index 4, from 1 to 3; "abcd2" gives index 1
             // and "icon_odie".
-            int len = int.Parse(pvpProfile.HeroKey.Substring(4));
-            heroIcon.spriteName = KEY_IMAGE_HERO[len - 1];
+            int heroNumber = int.Parse(pvpProfile.HeroKey.Substring(4));
+            heroIcon.spriteName = KEY_IMAGE_HERO[heroNumber - 1];
         }
 
         if (playerName != null)

@@ -140,8 +140,6 @@ public class ReadyPage : MonoBehaviour
             waitingBG.enabled = false;
             waitingText.enabled = false;
             countDownMessage.enabled = false;
-
-            countDownMessage.enabled = false;
         }
 
         this.visible = isVisible;
@@ -160,8 +158,7 @@ public class ReadyPage : MonoBehaviour
             || Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP)
         {
             countDownMessage.enabled = false;
-            Component oldActions = GetComponent("iTween");
-            Destroy(oldActions);
+            Destroy(GetComponent("iTween"));
         }
     }
 

@@ -271,13 +271,13 @@ public class ReviveManager : MonoBehaviour {
 				hero.Hp = hero.MaxHp;
 			}
 		}
-		Character spawnPont = unitManager.HomePortal;
-		if(spawnPont != null){
-			if(spawnPont.GetComponent<InvincibleBuff>() == null){
-				InvincibleBuff spawnPontBuff =  spawnPont.gameObject.AddComponent<InvincibleBuff>();
-				spawnPontBuff.AddBuff(buff);
+		Character homePortal = unitManager.HomePortal;
+		if(homePortal != null){
+			if(homePortal.GetComponent<InvincibleBuff>() == null){
+				InvincibleBuff portalBuff =  homePortal.gameObject.AddComponent<InvincibleBuff>();
+				portalBuff.AddBuff(buff);
 				
-				spawnPont.Hp = spawnPont.MaxHp;
+				homePortal.Hp = homePortal.MaxHp;
 			}		
 		}
 		

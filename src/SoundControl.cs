@@ -41,9 +41,9 @@ public class SoundControl : MonoBehaviour {
 
         if (checkAudioListener) {
             Debug.Log("--- Check audio listener in " + Manager.SceneManager.CurrentScene);
-            AudioListener[] objs = FindObjectsOfType( typeof(AudioListener) ) as AudioListener[];
-            foreach( AudioListener obj in objs ) {
-                Debug.Log( obj.name );
+            AudioListener[] listeners = FindObjectsOfType( typeof(AudioListener) ) as AudioListener[];
+            foreach( AudioListener listener in listeners ) {
+                Debug.Log( listener.name );
             }
         }
 

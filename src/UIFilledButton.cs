@@ -107,7 +107,7 @@ public class UIFilledButton : MonoBehaviour
 			{
 				for (int i = 0; i < coolDownGroup.Count; i++)
 				{
-					(coolDownGroup[i] as UIFilledButton).TriggerButton(true);
+					coolDownGroup[i].TriggerButton(true);
 				}
 			}
 		}
@@ -162,7 +162,7 @@ public class UIFilledButton : MonoBehaviour
 		{
 			for (int i = 0; i < coolDownGroup.Count; i++)
 			{
-				(coolDownGroup[i] as UIFilledButton).FillDuration = fillDuration;
+				coolDownGroup[i].FillDuration = fillDuration;
 			}
 		}
 	}
@@ -173,7 +173,7 @@ public class UIFilledButton : MonoBehaviour
 		{
 			for (int i = 0; i < coolDownGroup.Count; i++)
 			{
-				(coolDownGroup[i] as UIFilledButton).TriggerButton(trigger);
+				coolDownGroup[i].TriggerButton(trigger);
 			}
 		}
 	}

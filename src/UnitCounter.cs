@@ -137,9 +137,9 @@ public class UnitCounter
 	/// </summary>
 	private void SetupRestrictSummonDict()
 	{
-		foreach( string val in summonHeroKey )
+		foreach( string heroKey in summonHeroKey )
 		{
-			restrictSummonDict.Add(val, 1);
+			restrictSummonDict.Add(heroKey, 1);
 		}
 		restrictSummonDict.Add ("Haagenti", 1);
 	}
@@ -225,16 +225,14 @@ public class UnitCounter
 	/// </summary>
 	public int CalculatePVPAward( UnitOwner unitOwner )
 	{
-		List<int> dict = new List<int>();
-		int tempVal = playerKillList.Count;
-		dict.Add( tempVal );
-		tempVal = enemyKillList.Count;
-		dict.Add( tempVal );
+		List<int> killCounts = new List<int>();
+		killCounts.Add( playerKillList.Count );
+		killCounts.Add( enemyKillList.Count );
 
 		if( unitOwner == UnitOwner.Player )
 		{
-			return Math.Max( 0, dict[0] - dict[1]);
+			return Math.Max( 0, killCounts[0] - killCounts[1]);
 		}
-		return Math.Max( 0, dict[1] - dict[0]);
+		return Math.Max( 0, killCounts[1] - killCounts[0]);
 	}
 }

@@ -32,11 +32,11 @@ namespace HutongGames.PlayMaker.Actions{
             // The owner needs a TutorialObjectCollector, or the next line throws.
             GameObject go = Fsm.GetOwnerDefaultTarget(ownerDefault);
 
-            TutorialObjectCollector t = go.GetComponent<TutorialObjectCollector>();
+            TutorialObjectCollector collector = go.GetComponent<TutorialObjectCollector>();
             // Empty mana meter with a requirement of 30; the color is refreshed for level 0.
-            t.mpGenerator.CurrentMPLevel = 0;
-            t.mpGenerator.RequireMP = 30;
-            t.mpButton.UpdateMPColor(0);
+            collector.mpGenerator.CurrentMPLevel = 0;
+            collector.mpGenerator.RequireMP = 30;
+            collector.mpButton.UpdateMPColor(0);
 
         }
 
@@ -66,11 +66,11 @@ namespace HutongGames.PlayMaker.Actions{
 
         private void setupSummon(){
 
-			AutoHeroSummonButton[] summonButton1 =  GameObject.Find("AutoHeroControl").GetComponentsInChildren<AutoHeroSummonButton>();
-			SummonButton[] summonButton2 =  GameObject.Find("SummonControl").GetComponentsInChildren<SummonButton>();
+			AutoHeroSummonButton[] autoHeroButtons =  GameObject.Find("AutoHeroControl").GetComponentsInChildren<AutoHeroSummonButton>();
+			SummonButton[] summonControlButtons =  GameObject.Find("SummonControl").GetComponentsInChildren<SummonButton>();
             // AutoHeroSummonButton converts to SummonButton, so one loop locks both kinds.
-            List<SummonButton> summonButton = new List<SummonButton>(summonButton1);
-            summonButton.AddRange(summonButton2);
+            List<SummonButton> summonButton = new List<SummonButton>(autoHeroButtons);
+            summonButton.AddRange(summonControlButtons);
 
             for (int i = 0 ; i < summonButton.Count ; i++ )
             {
