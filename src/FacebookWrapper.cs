@@ -74,9 +74,9 @@ public class FacebookWrapper : MonoBehaviour
 		FacebookSdk.Post("apprequest");
 	}
 
-	private void Answer(string receiver, object value)
+	private void Answer(string methodName, object value)
 	{
-		answers.Add(new KeyValuePair<string, object>(receiver, value));
+		answers.Add(new KeyValuePair<string, object>(methodName, value));
 	}
 
 	private void Update()

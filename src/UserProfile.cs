@@ -52,7 +52,7 @@ public class UserProfile
 
 	private void Load(bool useDefaults)
 	{
-		Func<string, string, string> get = (key, def) => useDefaults ? def : PlayerPrefs.GetString(HeroKey + "_" + key, def);
+		Func<string, string, string> get = (key, defaultValue) => useDefaults ? defaultValue : PlayerPrefs.GetString(HeroKey + "_" + key, defaultValue);
 		// Hero1 has the skills HEROSP01 and 02, Hero2 05 and 06, Hero3 09 and 10.
 		int sp = int.Parse(HeroKey.Substring(4)) * 4 - 3;
 		string skills = "HEROSP" + sp.ToString("00") + ",HEROSP" + (sp + 1).ToString("00");

@@ -121,13 +121,13 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.children.ToArray()) Sync(t.gameObject);
 		}
 
-		internal static MethodInfo Find(Type t, string name, int args)
+		internal static MethodInfo Find(Type t, string name, int parameterCount)
 		{
-			if (methods.TryGetValue((t, name, args), out MethodInfo m)) return m;
+			if (methods.TryGetValue((t, name, parameterCount), out MethodInfo m)) return m;
 			for (Type b = t; b != null && m == null; b = b.BaseType)
 				m = b.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args);
-			return methods[(t, name, args)] = m;
+					.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameterCount);
+			return methods[(t, name, parameterCount)] = m;
 		}
 
 		internal static object Call(object o, MethodInfo m, params object[] a)

@@ -64,11 +64,11 @@ namespace UnityEngine
 			Collect(this, includeInactive, found);
 			return found.ToArray();
 		}
-		static void Collect<T>(GameObject g, bool inactive, List<T> found)
+		static void Collect<T>(GameObject g, bool includeInactive, List<T> found)
 		{
-			if (!inactive && !g.activeInHierarchy) return;
+			if (!includeInactive && !g.activeInHierarchy) return;
 			found.AddRange(g.comps.OfType<T>());
-			foreach (Transform t in g.transform.children) Collect(t.gameObject, inactive, found);
+			foreach (Transform t in g.transform.children) Collect(t.gameObject, includeInactive, found);
 		}
 
 		// Calls the method (private ones too) on every behaviour of an active object; with one parameter it gets value.

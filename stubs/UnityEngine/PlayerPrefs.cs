@@ -10,15 +10,15 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, object> values;
-		static string File { get { return Path.Combine(EngineHost.PlayerPrefsFolder, "PlayerPrefs.txt"); } }
+		static string FilePath { get { return Path.Combine(EngineHost.PlayerPrefsFolder, "PlayerPrefs.txt"); } }
 		static Dictionary<string, object> Values { get { if (values == null) Load(); return values; } }
 
 		// One line per key: type letter, key and value, the last two URL-escaped.
 		internal static void Load()
 		{
 			values = new Dictionary<string, object>();
-			if (!System.IO.File.Exists(File)) return;
-			foreach (string[] p in System.IO.File.ReadAllLines(File).Select(l => l.Split(' ')).Where(p => p.Length == 3))
+			if (!System.IO.File.Exists(FilePath)) return;
+			foreach (string[] p in System.IO.File.ReadAllLines(FilePath).Select(l => l.Split(' ')).Where(p => p.Length == 3))
 			{
 				string v = Uri.UnescapeDataString(p[2]);
 				values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
@@ -28,7 +28,7 @@ namespace UnityEngine
 		public static void Save()
 		{
 			Directory.CreateDirectory(EngineHost.PlayerPrefsFolder);
-			System.IO.File.WriteAllLines(File, Values.Select(p => (p.Value is int ? "i " : p.Value is float ? "f " : "s ")
+			System.IO.File.WriteAllLines(FilePath, Values.Select(p => (p.Value is int ? "i " : p.Value is float ? "f " : "s ")
 				+ Uri.EscapeDataString(p.Key) + " " + Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
 		}
 
