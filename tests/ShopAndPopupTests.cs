@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("engine")]
-public class MenuTests2
+public class ShopAndPopupTests
 {
 	static T F<T>(object o, string field) { return GameHost.Get<T>(o, field); }
 	static string L(string key) { return Localization.instance.Get(key); }
