@@ -17,7 +17,7 @@ public class EndingPanel : MonoBehaviour{
 
         // Characters from index 4 on must parse as an integer, so a tail of "02" gives heroNo 1.
         // An out-of-range number hides every picture.
-        int heroNo = System.Int32.Parse(heroKey.Substring(4)) - 1;
+        int heroNo = int.Parse(heroKey.Substring(4)) - 1;
         for (int i = 0; i < heroSprite.Length; i++){
             if(i==heroNo){
                 Debug.Log("true"+i);

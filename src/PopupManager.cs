@@ -153,7 +153,7 @@ public class PopupManager : MonoBehaviour {
 		
 		// pDef.Key must hold the numeric popup type; a non-numeric key throws.
 		int type = int.Parse(pDef.Key);
-		PopupType popType = (PopupType)Enum.ToObject(typeof(PopupType), type);
+		PopupType popType = (PopupType)type;
 
 		// The ticket is taken before the prefab check, but it is only stored when a popup is
 		// actually shown.
