@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Specialized;
 
 /// <summary>
 /// A configuration record, also used as the attribute bag of every popup: string attributes by
@@ -9,7 +10,7 @@ public class Definition
 	private string key;
 	private int id;
 	private Hashtable attributeMap = new Hashtable();
-	private Hashtable childObjectMap = new Hashtable();
+	private OrderedDictionary childObjectMap = new OrderedDictionary();
 	
 	public Definition(string key)
 	{
@@ -33,7 +34,7 @@ public class Definition
 		set{attributeMap = value;}
 	}
 	
-	public Hashtable ChildObjectMap
+	public OrderedDictionary ChildObjectMap
 	{
 		get{return childObjectMap;}
 	}

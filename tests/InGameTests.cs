@@ -458,6 +458,11 @@ public class InGameTests
 		Assert.Equal(20, mp.CurrentMPLevel);
 		Assert.DoesNotContain("CI06_SuperArmorPotion", d.PickedList);
 		CultureInfo.CurrentCulture = culture;
+
+		// A unit read from the configuration rolls its drops in the file's order.
+		Character e01 = Unit<Character>("E01", UnitOwner.Enemy);
+		Assert.Equal(new[] { "Coins", "Gems", "MP" }, e01.BasicItemDict.Keys);
+		Assert.Equal(new[] { "CI06_SuperArmorPotion", "CI17_RevivePotion", "CI09_LuckyPotion" }, e01.ItemList.Keys);
 	}
 
 	[Fact]
